@@ -1,0 +1,106 @@
+/*
+ * Draws one palette swatch: a Path filled by the FillColor brush, two stroked outline paths, and a
+ * white square with a red cross that stay hidden unless the style is Transparent. Setting BoxStyle
+ * runs OnBoxStyleChanged, which puts one geometry on the fill and both outlines and toggles the
+ * cross overlay.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+namespace RalraTor.OrgChart.CustomControls.ColorPicker
+{
+	public partial class ColorBoxControl : UserControl
+	{
+		/// <summary>
+		/// The callback runs only on change, so the Square default relies on the markup already
+		/// showing a square with the cross hidden.
+		/// </summary>
+		public static readonly DependencyProperty BoxStyleProperty = DependencyProperty.Register("BoxStyle", typeof(ColorBoxControl.BoxStyles), typeof(ColorBoxControl), new FrameworkPropertyMetadata(ColorBoxControl.BoxStyles.Square, new PropertyChangedCallback(ColorBoxControl.OnBoxStyleChanged)));
+		/// <summary>
+		/// The Shape path's Fill binds to this by element name.
+		/// </summary>
+		public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register("FillColor", typeof(Brush), typeof(ColorBoxControl), new FrameworkPropertyMetadata(new SolidColorBrush(Colors.Red)));
+		public static readonly DependencyProperty ShowOutlineProperty = DependencyProperty.Register("ShowOutline", typeof(bool), typeof(ColorBoxControl), new FrameworkPropertyMetadata(false));
+		public enum BoxStyles
+		{
+			Square,
+			Hexagon,
+			Transparent
+		}
+		public ColorBoxControl.BoxStyles BoxStyle
+		{
+			get
+			{
+				return (ColorBoxControl.BoxStyles)base.GetValue(ColorBoxControl.BoxStyleProperty);
+			}
+			set
+			{
+				base.SetValue(ColorBoxControl.BoxStyleProperty, value);
+			}
+		}
+		private static void OnBoxStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			ColorBoxControl colorBoxControl = (ColorBoxControl)d;
+			Geometry data;
+			// Transparent and any undefined value use the square; FindResource throws if a key is
+			// missing.
+			switch (colorBoxControl.BoxStyle)
+			{
+			case ColorBoxControl.BoxStyles.Square:
+				data = (Geometry)colorBoxControl.FindResource("SquareShape");
+				break;
+			case ColorBoxControl.BoxStyles.Hexagon:
+				data = (Geometry)colorBoxControl.FindResource("HexagonPointUpShape");
+				break;
+			case ColorBoxControl.BoxStyles.Transparent:
+				data = (Geometry)colorBoxControl.FindResource("SquareShape");
+				break;
+			default:
+				data = (Geometry)colorBoxControl.FindResource("SquareShape");
+				break;
+			}
+			// One Geometry goes to all three paths so the outlines trace the filled shape exactly.
+			colorBoxControl.Shape.Data = data;
+			colorBoxControl.HighlightBlack.Data = data;
+			colorBoxControl.HighlightWhite.Data = data;
+			// In Grid order the white square and cross sit above the fill, so FillColor is
+			// covered.
+			if (colorBoxControl.BoxStyle == ColorBoxControl.BoxStyles.Transparent)
+			{
+				colorBoxControl.TransX.Visibility = Visibility.Visible;
+				colorBoxControl.TransSquare.Visibility = Visibility.Visible;
+				return;
+			}
+			// Leaving Transparent must hide both overlays again.
+			colorBoxControl.TransX.Visibility = Visibility.Hidden;
+			colorBoxControl.TransSquare.Visibility = Visibility.Hidden;
+		}
+		public Brush FillColor
+		{
+			get
+			{
+				return (Brush)base.GetValue(ColorBoxControl.FillColorProperty);
+			}
+			set
+			{
+				base.SetValue(ColorBoxControl.FillColorProperty, value);
+			}
+		}
+		public bool ShowOutline
+		{
+			get
+			{
+				return (bool)base.GetValue(ColorBoxControl.ShowOutlineProperty);
+			}
+			set
+			{
+				base.SetValue(ColorBoxControl.ShowOutlineProperty, value);
+			}
+		}
+		public ColorBoxControl()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,115 @@
+namespace RalraTor.OrgChart.CustomControls
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Contains all relevant logic for photo display control
+    /// </summary>
+    public partial class OrgPhotoDisplayControl : UserControl
+    {
+        public enum OrgPhotoDisplayOptions
+        {
+            Left = 0,
+            None = 1,
+            Right = 2
+        }
+
+        /// <summary>
+        /// Indentifies PhotoDisplay dependency property
+        /// </summary>
+        public static readonly DependencyProperty OrgPhotoDisplayProperty =
+            DependencyProperty.Register(
+                "PhotoDisplay",
+                typeof(OrgPhotoDisplayOptions),
+                typeof(OrgPhotoDisplayControl),
+                new FrameworkPropertyMetadata(
+                    OrgPhotoDisplayOptions.None,
+                    FrameworkPropertyMetadataOptions.None,
+                    new PropertyChangedCallback(OnPhotoDisplayChanged)),
+                    new ValidateValueCallback(IsValidAlignment));
+
+        /// <summary>
+        /// Gets or sets PhotoDisplay dependency property
+        /// </summary>
+        public OrgPhotoDisplayOptions PhotoDisplay
+        {
+            get { return (OrgPhotoDisplayOptions)GetValue(OrgPhotoDisplayProperty); }
+            set { SetValue(OrgPhotoDisplayProperty, value); }
+        }
+
+        /// <summary>
+        /// Handler for property changed event
+        /// </summary>
+        /// <param name="d">Dependency object</param>
+        /// <param name="e">Dependency property changed event arguments</param>
+        private static void OnPhotoDisplayChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            OrgPhotoDisplayControl control = (OrgPhotoDisplayControl)d;
+
+            control._updateButtons();
+        }
+
+        /// <summary>
+        /// Determines whether alignment value is valid
+        /// </summary>
+        /// <param name="value">Value of alignment property</param>
+        /// <returns>True/false</returns>
+        public static bool IsValidAlignment(object value)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Constructs PhotoDisplayControl
+        /// </summary>
+        public OrgPhotoDisplayControl()
+        {
+            InitializeComponent();
+            _updateButtons();
+        }
+
+        /// <summary>
+        /// Handler for 'left' button clicks
+        /// </summary>
+        /// <param name="sender">Button control</param>
+        /// <param name="e">Button click event arguments</param>
+        private void PhotoLeft_Click(object sender, RoutedEventArgs e)
+        {
+            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.Left);
+            _updateButtons();
+        }
+
+        /// <summary>
+        /// Handler for 'none' button clicks
+        /// </summary>
+        /// <param name="sender">Button control</param>
+        /// <param name="e">Button click event arguments</param>
+        private void PhotoNone_Click(object sender, RoutedEventArgs e)
+        {
+            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.None);
+            _updateButtons();
+        }
+
+        /// <summary>
+        /// Handler for 'right' button clicks
+        /// </summary>
+        /// <param name="sender">Button control</param>
+        /// <param name="e">Button click event arguments</param>
+        private void PhotoRight_Click(object sender, RoutedEventArgs e)
+        {
+            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.Right);
+            _updateButtons();
+        }
+
+        /// <summary>
+        /// Updates on-screen photo controls to the current display state.
+        /// </summary>
+        private void _updateButtons()
+        {
+            PhotoLeft.IsChecked = this.PhotoDisplay == OrgPhotoDisplayOptions.Left;
+            PhotoNone.IsChecked = this.PhotoDisplay == OrgPhotoDisplayOptions.None;
+            PhotoRight.IsChecked = this.PhotoDisplay == OrgPhotoDisplayOptions.Right;
+        }
+    }
+}

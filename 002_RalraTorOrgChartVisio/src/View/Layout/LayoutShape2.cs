@@ -1,0 +1,17 @@
+using Microsoft.Office.Interop.Visio;
+using RalraTor.OrgChart.Visio.Extensions;
+
+namespace RalraTor.OrgChart.Visio.View.Layout
+{
+    /// <summary>
+    /// Has no members and does no work.
+    /// </summary>
+    public class LayoutShape2
+    {
+
+
+        public LayoutShape2()
+        {
+        }
+    }
+}

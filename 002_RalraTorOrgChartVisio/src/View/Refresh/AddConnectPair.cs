@@ -1,0 +1,6 @@
+namespace RalraTor.OrgChart.Visio.View.Refresh {
+	public class AddConnectPair {
+		public AddConnectPair() {
+		}
+	}
+}

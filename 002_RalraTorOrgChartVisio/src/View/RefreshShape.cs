@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace RalraTor.OrgChart.Visio.View
+{
+    public class RefreshShape
+    {
+
+        public OwPositionShape PositionShape { get; private set; }
+
+        public bool IsDisconnected { get; set; }
+
+        public bool IsFalselyConnected { get; set; }
+
+        public bool IsNotConnected { get; set; }
+
+        public bool IsMissing { get; set; }
+
+        public List<string> MissingIds { get; private set; }
+
+
+        public RefreshShape(OwPositionShape opshp)
+        {
+            PositionShape = opshp;
+        }
+
+    }
+}
