@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
 
 using RalraTor.OrgChart.CustomControls.ColorPicker;
@@ -50,8 +51,8 @@ namespace RalraTor.OrgChart.CustomControls
 
         public OrgPhotoDisplayControl.OrgPhotoDisplayOptions PhotoDisplay
         {
-            get { return (OrgPhotoDisplayControl.OrgPhotoDisplayOptions)GetValue(OrgPhotoDisplayControl.OrgPhotoDisplayProperty); }
-            set { SetValue(OrgPhotoDisplayControl.OrgPhotoDisplayProperty, value); }
+            get { return (OrgPhotoDisplayControl.OrgPhotoDisplayOptions)GetValue(PhotoDisplayProperty); }
+            set { SetValue(PhotoDisplayProperty, value); }
         }
 
         public bool ShowPhotoDisplay
@@ -98,6 +99,10 @@ namespace RalraTor.OrgChart.CustomControls
             lblMargins.Content = OrgChart.CustomControls.Properties.Resources.GetText_BoxFormatToolbar_Margins;
             lblPhoto.Content = OrgChart.CustomControls.Properties.Resources.GetText_BoxFormatToolbar_Photo;
             chkShowGrid.Content = OrgChart.CustomControls.Properties.Resources.GetText_BoxFormatToolbar_ShowGrid;
+
+            // ----- Each value follows the DataContext's property of the same name -----
+            foreach (DependencyProperty dp in new[] { FillColorProperty, BoxPaddingProperty, ShowGridProperty, PhotoDisplayProperty })
+                SetBinding(dp, new Binding(dp.Name) { Mode = BindingMode.TwoWay });
         }
 
         #endregion Construction and Destruction

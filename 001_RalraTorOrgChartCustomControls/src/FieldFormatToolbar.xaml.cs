@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media;
 
 
@@ -24,7 +25,7 @@ namespace RalraTor.OrgChart.CustomControls
 
         public static readonly DependencyProperty ShowLabelProperty =
            DependencyProperty.Register("ShowLabel", typeof(bool), typeof(FieldFormatToolbar),
-               new PropertyMetadata(false));
+               new PropertyMetadata(false, OnShowLabelChanged));
 
         public static readonly DependencyProperty CharFontFamilyProperty =
             DependencyProperty.Register("CharFontFamily", typeof(FontFamily), typeof(FieldFormatToolbar),
@@ -53,8 +54,8 @@ namespace RalraTor.OrgChart.CustomControls
 
         public Brush FillColor
         {
-            get { return fillColor; }
-            set { fillColor = value; }
+            get { return (Brush)GetValue(FillColorProperty); }
+            set { SetValue(FillColorProperty, value); }
         }
 
         public double CharPointSize
@@ -71,14 +72,14 @@ namespace RalraTor.OrgChart.CustomControls
 
         public bool ShowLabel
         {
-            get { return showLabel; }
-            set { showLabel = value; }
+            get { return (bool)GetValue(ShowLabelProperty); }
+            set { SetValue(ShowLabelProperty, value); }
         }
 
         public Brush TextColor
         {
-            get { return textColor; }
-            set { textColor = value; }
+            get { return (Brush)GetValue(TextColorProperty); }
+            set { SetValue(TextColorProperty, value); }
         }
 
         public FontFamily CharFontFamily
@@ -106,12 +107,6 @@ namespace RalraTor.OrgChart.CustomControls
         }
 
 
-        // ----- Private member variables -----
-        private Brush fillColor;
-        private bool showLabel;
-        private Brush textColor;
-       
-
         #region Construction and Destruction
 
         public FieldFormatToolbar()
@@ -121,6 +116,13 @@ namespace RalraTor.OrgChart.CustomControls
             // ----- Set text from resources for each control -----
             lblMargin.Content = OrgChart.CustomControls.Properties.Resources.GetText_BoxFormatToolbar_Margins;
 
+            // ----- Each value follows the DataContext's property of the same name -----
+            foreach (DependencyProperty dp in new[] { CharPointSizeProperty, ParagraphAlignmentProperty, ShowLabelProperty,
+                         CharFontFamilyProperty, BoxPaddingProperty, CharFontStyleProperty, CharFontWeightProperty,
+                         FillColorProperty, TextColorProperty })
+                SetBinding(dp, new Binding(dp.Name) { Mode = BindingMode.TwoWay });
+
+            _updateLabelButtons();
         }
 
         #endregion Construction and Destruction
@@ -137,6 +139,29 @@ namespace RalraTor.OrgChart.CustomControls
                 this.SetValue(CharFontFamilyProperty, sel_font);
             }
 
+        }
+
+        private static void OnShowLabelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((FieldFormatToolbar)d)._updateLabelButtons();
+        }
+
+        private void ShowLabelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.SetValue(ShowLabelProperty, true);
+            _updateLabelButtons();
+        }
+
+        private void ShowNoLabelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.SetValue(ShowLabelProperty, false);
+            _updateLabelButtons();
+        }
+
+        private void _updateLabelButtons()
+        {
+            ShowLabelButton.IsChecked = ShowLabel;
+            ShowNoLabelButton.IsChecked = !ShowLabel;
         }
     }
 }

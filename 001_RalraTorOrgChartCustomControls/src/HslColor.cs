@@ -133,7 +133,7 @@ namespace RalraTor.OrgChart.CustomControls
                         b = rgb[2];
                 }
             }
-            return (new RgbColor((byte)(255.0*r),(byte)(255.0*g),(byte)(255.0*b)));
+            return (new RgbColor((byte)Math.Round(255.0*r),(byte)Math.Round(255.0*g),(byte)Math.Round(255.0*b)));
         }
 
         public override string ToString()

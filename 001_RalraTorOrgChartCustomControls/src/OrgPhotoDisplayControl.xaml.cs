@@ -12,7 +12,11 @@ namespace RalraTor.OrgChart.CustomControls
         {
             Left = 0,
             None = 1,
-            Right = 2
+            Right = 2,
+            Center = 3,                 // not yet decided (BoxFormat.Default)
+            ShowLeft = Left,
+            ShowRight = Right,
+            HideAutomatically = None
         }
 
         /// <summary>

@@ -76,6 +76,7 @@ namespace RalraTor.OrgChart.CustomControls
         public ParagraphAlignmentControl()
         {
             InitializeComponent();
+            _updateButtons();
         }
 
         private void AlignLeft_Click(

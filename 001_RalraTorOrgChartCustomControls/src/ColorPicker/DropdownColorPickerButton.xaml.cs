@@ -104,7 +104,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
             InitializeComponent();
 
             RectIcon.Visibility = System.Windows.Visibility.Visible;
-            ColorSample.Visibility = System.Windows.Visibility.Collapsed;
+            ColorSample.Visibility = System.Windows.Visibility.Visible;
             FillIcon.Visibility = System.Windows.Visibility.Collapsed;
             LineIcon.Visibility = System.Windows.Visibility.Collapsed;
             TextIcon.Visibility = System.Windows.Visibility.Collapsed;
@@ -119,6 +119,8 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
             _isContexMenuOpened = true;
+            ThisColorDropdown.OldColorBox.Fill = CurrentColor;
+            ThisColorDropdown.NewColor = CurrentColor;
         }
 
         private void ContextMenu_Closed(object sender, RoutedEventArgs e)
