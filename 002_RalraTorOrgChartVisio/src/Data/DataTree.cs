@@ -318,7 +318,7 @@ namespace RalraTor.OrgChart.Visio.Data
         {
             get
             {
-                return string.Format(OrgChart.Resource.TreeNodeDescription_Format, this.Name, this.DataRowId);
+                return string.Format(Resource.TreeNodeDescription_Format, this.Name, this.DataRowId);
             }
         }
 

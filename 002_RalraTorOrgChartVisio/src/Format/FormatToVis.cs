@@ -120,7 +120,7 @@ namespace RalraTor.OrgChart.Visio.Format
       try
       {
         var opshps = new View.OwPositionShapes();
-        _ = opshps.Add(opshp);
+        opshps.Add(opshp);
         SetToShapes(opshps, fms, matchSizes);
       }
       catch (Exception ex)

@@ -13,7 +13,7 @@ namespace RalraTor.OrgChart.Visio.Format
 		public void Test1()
 		{
 			RgbColor rgb = new RgbColor(255, 0, 0);
-			ColorHsl hsl = rgb.ToVisHsl();
+			HslColor hsl = rgb.ToVisHsl();
 
 			rgb = new RgbColor(120, 120, 120);
 			hsl = rgb.ToVisHsl();

@@ -174,7 +174,7 @@ namespace RalraTor.OrgChart.Visio.Format
           if (tff != null)
           {
             tff.IsMapped = true;
-            _ = fms.Add(tff);
+            fms.Add(tff);
           }
         }
       }
@@ -183,7 +183,7 @@ namespace RalraTor.OrgChart.Visio.Format
       {
         var tff = new TextFieldFormat(fi.RowName, fi.Label);
         tff.IsMapped = false;
-        _ = fms.Add(tff);
+        fms.Add(tff);
       }
 
       return fms;

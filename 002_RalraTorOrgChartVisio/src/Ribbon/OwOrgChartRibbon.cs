@@ -310,7 +310,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
     public void OnAction(Office.IRibbonControl control) {
       if (control.Id == "owBtnToggleTracing") {
         bool tracingOn = Tracer.TracingOn;
-        Tracer.WantTracing(!tracingOn);
+        Tracer.WantTracing(!tracingOn, string.Empty, Tools.Tools.enumErrorLevelToShow.All, Tools.Tools.enumTraceLevelToShow.All);
         _ribbon.InvalidateControl(control.Id);
         return;
       }

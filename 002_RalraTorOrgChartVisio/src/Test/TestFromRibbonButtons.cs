@@ -5,8 +5,6 @@ using System.Windows;
 using RalraTor.OrgChart.Visio.View;
 using RalraTor.OrgChart.Visio.Utilities.Xml;
 using RalraTor.OrgChart.Visio.Extensions;
-using RalraTor.OrgChart.Visio.View.Refresh;
-using RalraTor.OrgChart.Visio.View.Layout;
 
 namespace RalraTor.OrgChart.Visio.Test {
   /// <summary>The methods are intended to be called from ribbon

@@ -221,7 +221,7 @@ namespace RalraTor.OrgChart.Visio.UI
         /// </summary>
         private SelectionScope _getSelectionScope()
         {
-            Query query = new Query(includeMappedFieldList: true);
+            Query query = new Query(alwaysTrue: true);
             SelectionScope scope = null;
 
             int selectedIndex = this.ApplyToComboBox.SelectedIndex;

@@ -64,7 +64,7 @@ namespace RalraTor.OrgChart.Visio.View
 		#region BackgroundWorker...
 		
 		private BackgroundWorker _bw = null;
-		private StatusWindow _sw = null;
+		private dynamic _sw = null;	// A StatusWindow; typed late so that the class loads where WPF is missing.
 		
 		private void _startProcess(Action workToDo)
 		{

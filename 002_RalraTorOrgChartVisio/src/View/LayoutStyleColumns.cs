@@ -13,20 +13,20 @@ namespace RalraTor.OrgChart.Visio.View
         public LayoutShape(OwPositionShape opShape)
         {
             // create the key block
-            KeyShapeBlock = new LayoutBlock(opShape, isChild: false);
+            KeyShapeBlock = new LayoutBlock(opShape, getDescandantMetrics: false);
 
             // create the assistant blocks
             AssistantBlocks = new List<LayoutBlock>();
             foreach (OwPositionShape assistant in opShape.GetAssistants().OrderBy(o => o.SortValue))
             {
-                AssistantBlocks.Add(new LayoutBlock(assistant, isChild: true));
+                AssistantBlocks.Add(new LayoutBlock(assistant, getDescandantMetrics: true));
             }
 
             // create the child blocks
             ChildrenBlocks = new List<LayoutBlock>();
-            foreach (OwPositionShape child in opShape.GetChildren(includeInconheadent: false).OrderBy(o => o.SortValue))
+            foreach (OwPositionShape child in opShape.GetChildren(includeAssistants: false).OrderBy(o => o.SortValue))
             {
-                ChildrenBlocks.Add(new LayoutBlock(child, isChild: true));
+                ChildrenBlocks.Add(new LayoutBlock(child, getDescandantMetrics: true));
             }
         }
 

@@ -3,8 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio.Extensions;
-using RalraTor.OrgChart.Visio.OrgChart.Common;
-using RalraTor.OrgChart.Visio.WCFImplementation;
+using VisioUtils = Microsoft.Office.Interop.Visio.VisioUtils;
 
 namespace RalraTor.OrgChart.Visio.View
 {

@@ -8,13 +8,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Tools = RalraTor.OrgChart.Tools.Tools;
 using System.Collections.Specialized;
 using DataTreeNode = RalraTor.OrgChart.Visio.Data.DataTreeNode;
 using System.IO;
 
 namespace RalraTor.OrgChart.Visio.View
 {
+    using Tools = RalraTor.OrgChart.Tools.Tools;
     public class OwDocument
     {
 #region Constants
@@ -137,7 +137,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         public static OwDocument GetOwDocument(TelroRio owApp, Document visDoc)
         {
-            if (visDoc.UserRowExists(OwDocIdentifyingCellName))
+            if (visDoc.get_UserRowExists(OwDocIdentifyingCellName))
             {
                 OwDocument owDoc = new OwDocument(owApp, visDoc);
                 return owDoc;
@@ -487,17 +487,39 @@ namespace RalraTor.OrgChart.Visio.View
 
                 if (_dataTree != null)
                 {
+                    _pickFromDataTreeAndDraw();
+                }
+            }
+            catch (Exception ex)
+            {
+                Tools.HandleError(Tools.enumErrorLevel.Critical, "Visio.View.OwDocument.Start", ex);
+            }
+        }
+
+        // The WPF window is kept out of Start, so that Start also runs where WPF cannot.
+        private void _pickFromDataTreeAndDraw()
+        {
                     DataTreeForm treeForm = new DataTreeForm(_dataTree);
 
                     treeForm.ShowDialog();
 
                     if (treeForm.DataRecordIdToDraw > 0)
                     {
+                        DrawPicked(treeForm.DataRecordIdToDraw, treeForm.LevelsToDraw, treeForm.DivisionLevels);
+                    }
+        }
+
+        /// <summary>
+        /// Draws what was picked in DataTreeForm: the person, the levels below, and the division levels
+        /// (";"-separated) whose positions are expanded onto pages of their own.
+        /// </summary>
+        internal void DrawPicked(int dataRecordIdToDraw, int levelsToDraw, string divisionLevelsText)
+        {
                         OwPage owPage = new OwPage(_visDoc.Application.ActivePage, this);
 
-                        DataTreeNode node = _dataTree.GetNodeByDataRowId(treeForm.DataRecordIdToDraw);
+                        DataTreeNode node = _dataTree.GetNodeByDataRowId(dataRecordIdToDraw);
 
-                        int dataRecordCount = node.GetDataRecordIdsToLevel(treeForm.LevelsToDraw).Count + 1;
+                        int dataRecordCount = node.GetDataRecordIdsToLevel(levelsToDraw).Count + 1;
 
                         if (dataRecordCount > _owApp.NodeLimit && _owApp.NodeLimit > 0)
                         {
@@ -510,7 +532,7 @@ namespace RalraTor.OrgChart.Visio.View
                             return;
                         }
 
-                        OwPositionShape ownerPositionShape = owPage.DrawFromDataTree(node, treeForm.LevelsToDraw, 1);
+                        OwPositionShape ownerPositionShape = owPage.DrawFromDataTree(node, levelsToDraw, 1);
                         _visDoc.Application.ActiveWindow.DeselectAll();
                         
                         if (ownerPositionShape != null)
@@ -530,7 +552,7 @@ namespace RalraTor.OrgChart.Visio.View
                         }
 
                         // division levels
-                        string[] list = treeForm.DivisionLevels.Split(";".ToCharArray());
+                        string[] list = divisionLevelsText.Split(";".ToCharArray());
                         int intLevel;
                         List<int> divisionLevels = new List<int>();
 
@@ -544,13 +566,6 @@ namespace RalraTor.OrgChart.Visio.View
                         }
 
                         expandLevels(_visDoc.Application.ActivePage, divisionLevels);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Tools.HandleError(Tools.enumErrorLevel.Critical, "Visio.View.OwDocument.Start", ex);
-            }
         }
 
         /// <summary>

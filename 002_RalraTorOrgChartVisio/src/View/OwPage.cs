@@ -310,7 +310,7 @@ namespace RalraTor.OrgChart.Visio.View
                                     isAsst = true;
                             }
 
-                            cd.AddFromToIdsAndRelationship(shapeId, targetShapeId, isAsst ? OwConnectorShape.RelationshipTypes.PrimaryAssistant : OwConnectorShape.RelationshipTypes.Primary); // add pairing info
+                            cd.AddFromToIdsAndRelationship(shapeId, targetShapeId, isAsst ? OwConnectorShape.RelationshipTypes.Assistant : OwConnectorShape.RelationshipTypes.DirectReport); // add pairing info
                             if (!updatedShapes.Contains(parentId))
                                 updatedShapes.Add(shapeId);
                             

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio.Extensions;
-using RalraTor.OrgChart.Visio.OrgChart.Common;
-using RalraTor.OrgChart.Visio.WCFImplementation;
 
 namespace RalraTor.OrgChart.Visio.View
 {

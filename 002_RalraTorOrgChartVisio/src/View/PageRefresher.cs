@@ -175,7 +175,7 @@ namespace RalraTor.OrgChart.Visio.View
             OwConnections conns = OwConnections.GetConnections(opshp);
             foreach (OwConnection conn in conns)
             {
-                if (conn.Direction == ConnectionDirection.Incoming)
+                if (conn.Direction == OwConnection.ConnectionDirection.In)
                 {
                     if (conn.Connector.IsIncorrect) { badConns.Add(conn); }
                     else { goodConns.Add(conn); }

@@ -10,11 +10,11 @@ namespace RalraTor.OrgChart.Visio.View
         private Visio.Document _visDoc;
         private RalraTor.OrgChart.Visio.Data.DataTree _dataTree;
         private List<RefreshPage> _refpgs;
-        private GalreMex _owdoc;
+        private OwDocument _owdoc;
         private TelroRio _owapp;
         private bool _refreshAllPages;
 
-        public RefreshDoc(Visio.Document visDoc, GalreMex owdoc, TelroRio owapp, bool refreshAllPages)
+        public RefreshDoc(Visio.Document visDoc, OwDocument owdoc, TelroRio owapp, bool refreshAllPages)
         {
             this._visDoc = visDoc;
             this._dataTree = owdoc.OrganizationDataTree;

@@ -23,7 +23,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             _visSel = topOpShape.Shape.ContainingPage.CreateEmptySelection();
             PositionShapeTreeNode masterNode = PositionShapeTreeNode.GetTreeFromPositionShape(topOpShape, true, short.MaxValue);
-            _visSel.SelectFromIDs(masterNode.GetAllShapeIds(includeSelf: true));
+            _visSel.SelectFromIDs(masterNode.GetAllShapeIds(includeTop: true));
 
             _calculateBounds();
         }

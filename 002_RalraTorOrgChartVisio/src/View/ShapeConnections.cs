@@ -5,10 +5,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio.Extensions;
-using RalraTor.OrgChart.Visio.OrgChart.Common;
-using RalraTor.OrgChart.Visio.UserData;
-using RalraTor.OrgChart.Visio.OrgChart.Layout;
-using RalraTor.OrgChart.Visio.WCFImplementation;
 
 namespace RalraTor.OrgChart.Visio.View
 {

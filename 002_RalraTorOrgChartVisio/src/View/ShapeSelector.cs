@@ -78,7 +78,7 @@ namespace RalraTor.OrgChart.Visio.View
             //  There is no field or value.
             ComparisonType ct = q.Comparison;
             if (!OwPositionShape.IsPositionShape(shp)) { return false; }
-            if (ct == ComparisonType.DoNothing) { return true; }
+            if (ct == ComparisonType.AlwaysTrue) { return true; }
             if (ct == ComparisonType.AlwaysFalse) { return false; }
 
             string data = shp.get_ShapeDataBylabel_ResultStr(q.FieldName);

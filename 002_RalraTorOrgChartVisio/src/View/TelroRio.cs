@@ -44,7 +44,8 @@ namespace RalraTor.OrgChart.Visio.View
 			
 			DefaultImageFilePath = Path.Combine(this._addinPath, "DefaultPerson.png");
 
-			this.HandleDocOpenedOrCreated(visDoc);
+			if (visDoc != null)
+				this.HandleDocOpenedOrCreated(visDoc);
 			
 			Tools.Tools.ErrorMessageCaption = Resource.Dialog_ErrorCaption;
 			if (UserSettings.Obj.TurnOnTrace)

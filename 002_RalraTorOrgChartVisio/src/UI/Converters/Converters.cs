@@ -2,7 +2,8 @@ using System;
 using System.Windows.Data;
 using RalraTor.OrgChart.Visio.Data;
 using RalraTor.OrgChart.Visio.UI;
-using RalraTor.OrgChart.CustomControls.OrgPhotoDisplayControl;
+using RalraTor.OrgChart.CustomControls;
+using static RalraTor.OrgChart.CustomControls.OrgPhotoDisplayControl;
 using System.Windows;
 
 namespace RalraTor.OrgChart.Visio.UI.Converters

@@ -168,7 +168,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
                 foreach (SSRC_Cell ssrc in _ssrcFormulaCells)
                 {
                     visShape = _visPg.GetShapeByIdSafe(ssrc.SheetIndex);
-                    System.Diagnostics.Debug.WriteLine(ssrc.ToRcNLString());
+                    System.Diagnostics.Debug.WriteLine(ssrc.ToString());
                 }
             }
         }

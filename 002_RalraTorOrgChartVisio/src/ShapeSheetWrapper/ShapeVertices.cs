@@ -1,0 +1,10 @@
+namespace RalraTor.OrgChart.Visio.ShapeSheetWrapper
+{
+    /// <summary>
+    /// BoundingBox flags: upright width and height (1) with data graphics included (0x40).
+    /// </summary>
+    public enum ShapeVertices : short
+    {
+        VisBoundingExtents = 65
+    }
+}

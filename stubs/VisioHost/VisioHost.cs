@@ -1,0 +1,214 @@
+// Stand-in: the host example. It plays Visio's part for the add-in, as Visio would load it: it makes
+// the Visio stand-in application, loads the add-in through its start class (ThisAddIn), gives the
+// ribbon XML's onLoad an IRibbonUI that records invalidations, creates a drawing from the org-chart
+// template, links a CSV file as the drawing's data, then runs steps that stand for what a user does.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Visio;
+using RalraTor.OrgChart.Visio;
+using RalraTor.OrgChart.Visio.Ribbon;
+using RalraTor.OrgChart.Visio.View;
+
+namespace VisioHost
+{
+    public class RibbonUI : IRibbonUI
+    {
+        public readonly List<string> Invalidated = new List<string>();
+        public string ActiveTab;
+        public void Invalidate() { Invalidated.Add("*"); }
+        public void InvalidateControl(string controlId) { Invalidated.Add(controlId); }
+        public void ActivateTab(string controlId) { ActiveTab = controlId; }
+    }
+
+    public class RibbonControl : IRibbonControl
+    {
+        public RibbonControl(string id) { Id = id; }
+        public string Id { get; }
+    }
+
+    public class Host
+    {
+        public const string CommandPrefix = "RalraTor.OrgChart.Visio.Commands.";
+        public readonly ApplicationClass App = new ApplicationClass();
+        public readonly ThisAddIn AddIn;
+        public readonly OwOrgChartRibbon Ribbon;
+        public readonly RibbonUI RibbonUI = new RibbonUI();
+        public readonly XDocument CustomUI;
+        public Document Drawing { get; private set; }
+        public TextWriter Out = Console.Out;
+
+        public static string AddinFolder => Path.GetDirectoryName(typeof(ThisAddIn).Assembly.Location);
+        public static string TemplatePath => Path.Combine(AddinFolder, "Template", "OrgChart.vstx.xml");
+
+        /// <summary>Loads the add-in as Visio does: ribbon first, then startup.</summary>
+        public Host()
+        {
+            AddIn = new ThisAddIn { Application = App };
+            Ribbon = (OwOrgChartRibbon)AddIn.CreateRibbonExtensibilityObject();
+            CustomUI = XDocument.Parse(Ribbon.GetCustomUI("Microsoft.Visio.Drawing"));
+            _call(CustomUI.Root.Attribute("onLoad").Value, RibbonUI);
+            AddIn.ThisAddIn_Startup(App, EventArgs.Empty);
+        }
+
+        public TelroRio OwApp => Ribbon.OwApp;
+
+        public Document NewDrawing(string templatePath = null)
+        {
+            Drawing = App.Documents.Add(templatePath ?? TemplatePath);
+            return Drawing;
+        }
+
+        /// <summary>Visio's Link Data: the CSV file becomes the drawing's data recordset.</summary>
+        public DataRecordset LinkData(string csvPath) => Drawing.DataRecordsets.Add(Path.GetFullPath(csvPath));
+
+        private XElement _control(string id) =>
+            CustomUI.Descendants().FirstOrDefault(e => (string)e.Attribute("id") == id)
+            ?? throw new ArgumentException("no ribbon control " + id);
+
+        private object _call(string callback, params object[] args) =>
+            typeof(OwOrgChartRibbon).GetMethod(callback).Invoke(Ribbon, args);
+
+        /// <summary>Presses a button, or toggles a check box, as the ribbon would.</summary>
+        public void Press(string id)
+        {
+            XElement e = _control(id);
+            var control = new RibbonControl(id);
+            if (e.Name.LocalName == "checkBox" || e.Name.LocalName == "toggleButton")
+                _call((string)e.Attribute("onAction"), control, !(bool)_call((string)e.Attribute("getPressed"), control));
+            else
+                _call((string)e.Attribute("onAction"), control);
+            App.PumpMarkerEvents();
+        }
+
+        public bool Pressed(string id) => (bool)_call((string)_control(id).Attribute("getPressed"), new RibbonControl(id));
+
+        public void PickGalleryItem(string galleryId, int index)
+        {
+            XElement e = _control(galleryId);
+            var control = new RibbonControl(galleryId);
+            string itemId = (string)_call((string)e.Attribute("getItemID"), control, index);
+            _call((string)e.Attribute("onAction"), control, itemId, index);
+            App.PumpMarkerEvents();
+        }
+
+        public void Type(string id, string text) => _call((string)_control(id).Attribute("onChange"), new RibbonControl(id), text);
+
+        public string Label(string id)
+        {
+            XElement e = _control(id);
+            string callback = (string)e.Attribute("getLabel") ?? (string)e.Attribute("getTitle");
+            return callback != null ? (string)_call(callback, new RibbonControl(id)) : (string)e.Attribute("label");
+        }
+
+        public string Callback(string attribute, string id) => (string)_call((string)_control(id).Attribute(attribute), new RibbonControl(id));
+
+        public void Select(params int[] shapeIds) => App.ActiveWindow.SelectShapesById(shapeIds);
+
+        /// <summary>Drags a data row onto the active page, as a Position shape linked to that row.</summary>
+        public Shape DragRow(int rowId, double x = 1, double y = 1) =>
+            App.ActivePage.DropLinked(Drawing.Masters["Position"], x, y, Drawing.DataRecordsets[1].ID, rowId);
+
+        /// <summary>Runs a shape's menu command: its action queues the marker event.</summary>
+        public void MenuCommand(string command, int shapeId = 0)
+        {
+            App.QueueMarkerEvent(CommandPrefix + command + (shapeId > 0 ? "|" + shapeId : ""));
+            App.PumpMarkerEvents();
+        }
+
+        public void SwitchPage(string name)
+        {
+            foreach (Page p in Drawing.Pages)
+                if (p.Name == name)
+                    App.ActiveWindow.Page = p;
+        }
+
+        /// <summary>What the user picks in the add-in's WPF person picker (which cannot open here).</summary>
+        public void PickInDataTreeForm(int dataRowId, int levels, string divisionLevels)
+        {
+            Executor.RunCommand(App, () => OwApp.GetActiveOwDoc.DrawPicked(dataRowId, levels, divisionLevels),
+                                Resource.Command_StartStatus, Resource.Command_StartUndo);
+        }
+
+        public void Shutdown() => AddIn.ThisAddIn_Shutdown(App, EventArgs.Empty);
+
+        private static string _cell(Shape s, string name) =>
+            s.get_CellExistsU(name, 0) != 0 ? s.CellsU[name].get_ResultStrU(VisUnitCodes.visUnitsString) : "";
+
+        private static string _num(Shape s, string name) =>
+            s.CellsU[name].ResultIU.ToString("0.###", CultureInfo.InvariantCulture);
+
+        public string PrintPages()
+        {
+            var sb = new StringBuilder();
+            foreach (Page page in Drawing.Pages)
+            {
+                sb.AppendLine("page " + page.Name + (page == App.ActivePage ? " (active)" : ""));
+                foreach (Shape s in page.Shapes)
+                {
+                    sb.Append("  " + s.ID + " " + (s.Master != null ? s.Master.Name : "-"));
+                    if (s.Connects.Count > 0)
+                        sb.Append(" " + string.Join(" ", s.Connects.Cast<Connect>().Select(c => (c.FromPart == (short)VisFromParts.visBegin ? "from " : "to ") + c.ToSheet.ID)));
+                    else
+                        sb.Append(" \"" + (_cell(s, "Prop.owName") != "" ? _cell(s, "Prop.owName") : s.Text) + "\" at " + _num(s, "PinX") + "," + _num(s, "PinY") + " size " + _num(s, "Width") + "x" + _num(s, "Height"));
+                    if (Drawing.DataRecordsets.Count > 0 && s.GetLinkedDataRow(Drawing.DataRecordsets[1].ID) > 0)
+                        sb.Append(" row " + s.GetLinkedDataRow(Drawing.DataRecordsets[1].ID));
+                    sb.AppendLine();
+                }
+            }
+            sb.AppendLine("selection " + string.Join(",", App.ActiveWindow.Selection.Cast<Shape>().Select(s => s.ID)));
+            return sb.ToString();
+        }
+
+        /// <summary>Runs one step; see the README for the words.</summary>
+        public void Step(string line)
+        {
+            string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return;
+            Out.WriteLine("> " + line.Trim());
+            switch (w[0])
+            {
+                case "press": Press(w[1]); break;
+                case "gallery": PickGalleryItem("owLayoutGallery", int.Parse(w[1])); break;
+                case "type": Type(w[1], string.Join(" ", w.Skip(2))); break;
+                case "select": Select(w.Skip(1).Select(int.Parse).ToArray()); break;
+                case "drag": Out.WriteLine("dropped " + DragRow(int.Parse(w[1])).ID); break;
+                case "menu": MenuCommand(w[1], w.Length > 2 ? int.Parse(w[2]) : 0); break;
+                case "pick": PickInDataTreeForm(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : ""); break;
+                case "label": Out.WriteLine(w[1] + " = " + Label(w[1])); break;
+                case "page": SwitchPage(string.Join(" ", w.Skip(1))); break;
+                case "edit": File.Copy(w[1], Drawing.DataRecordsets[1].DataConnection.FileName, true); break;
+                case "print": Out.Write(PrintPages()); break;
+                case "docmd": Out.WriteLine("Visio commands: " + string.Join(",", App.DoCmdHistory)); break;
+                default: Out.WriteLine("unknown step " + w[0]); break;
+            }
+        }
+
+        /// <summary>VisioHost.exe data.csv [step ...]; with no steps, reads one step a line from input.</summary>
+        public static int Main(string[] args)
+        {
+            var host = new Host();
+            host.NewDrawing();
+            if (args.Length > 0)
+                host.LinkData(args[0]);
+            IEnumerable<string> steps = args.Length > 1 ? args.Skip(1) : _lines(Console.In);
+            foreach (string step in steps)
+                host.Step(step);
+            host.Shutdown();
+            return 0;
+        }
+
+        private static IEnumerable<string> _lines(TextReader reader)
+        {
+            string line;
+            while ((line = reader.ReadLine()) != null)
+                yield return line;
+        }
+    }
+}
