@@ -9,12 +9,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio;
+using RalraTor.OrgChart.Visio.Data;
 using RalraTor.OrgChart.Visio.Ribbon;
+using RalraTor.OrgChart.Visio.UI;
 using RalraTor.OrgChart.Visio.View;
+using Application = Microsoft.Office.Interop.Visio.Application;
 
 namespace VisioHost
 {
@@ -33,7 +37,68 @@ namespace VisioHost
         public string Id { get; }
     }
 
-    public class Host
+    /// <summary>
+    /// The user at the keyboard while a modal dialog is open: a timer ticking inside the dialog's
+    /// own message loop prints each message box, then clicks the next queued answer, if any (with
+    /// none queued the box waits for a person). The data mapping form gets the queued column picks.
+    /// </summary>
+    public class DialogAnswerer : IDisposable
+    {
+        private readonly Timer _timer = new Timer { Interval = 50 };
+        public readonly Queue<string> Answers = new Queue<string>();
+        public readonly List<string> Seen = new List<string>();
+        public string[] MappingPicks;
+        public TextWriter Out;
+
+        public DialogAnswerer() { _timer.Tick += delegate { _answer(); }; _timer.Start(); }
+
+        private void _answer()
+        {
+            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                if (form is DataMappingForm mappingForm && MappingPicks != null)
+                {
+                    _pick(mappingForm, MappingPicks);
+                    MappingPicks = null;
+                    continue;
+                }
+                FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                string seen = form.Text + ": " + (text != null ? text.GetValue(form) : form.GetType().Name);
+                if (Seen.LastOrDefault() != seen)
+                {
+                    Seen.Add(seen);
+                    Out?.WriteLine("dialog " + seen);
+                }
+                if (Answers.Count == 0)
+                    continue;
+                string answer = Answers.Dequeue();
+                Button button = _controls(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+                if (button != null)
+                    button.PerformClick();
+                else
+                    form.Close();
+            }
+        }
+
+        private static IEnumerable<Control> _controls(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(_controls(c)));
+
+        /// <summary>Picks "Field=Column" (e.g. "IdField=ID", "DottedReportsTo1=Dotted") and presses OK.</summary>
+        private static void _pick(DataMappingForm form, string[] picks)
+        {
+            foreach (string pick in picks)
+            {
+                string[] kv = pick.Split('=');
+                var combo = (ComboBox)typeof(DataMappingForm).GetField("cbo" + kv[0], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                combo.SelectedItem = combo.Items.Cast<DataField>().First(f => f.Name == kv[1]);
+            }
+            form.AcceptDialog();
+        }
+
+        public void Dispose() { _timer.Stop(); _timer.Dispose(); }
+    }
+
+    public class Host : IDisposable
     {
         public const string CommandPrefix = "RalraTor.OrgChart.Visio.Commands.";
         public readonly ApplicationClass App = new ApplicationClass();
@@ -42,7 +107,8 @@ namespace VisioHost
         public readonly RibbonUI RibbonUI = new RibbonUI();
         public readonly XDocument CustomUI;
         public Document Drawing { get; private set; }
-        public TextWriter Out = Console.Out;
+        public readonly DialogAnswerer Dialogs = new DialogAnswerer();
+        public TextWriter Out { get => Dialogs.Out; set => Dialogs.Out = value; }
 
         public static string AddinFolder => Path.GetDirectoryName(typeof(ThisAddIn).Assembly.Location);
         public static string TemplatePath => Path.Combine(AddinFolder, "Template", "OrgChart.vstx.xml");
@@ -50,6 +116,7 @@ namespace VisioHost
         /// <summary>Loads the add-in as Visio does: ribbon first, then startup.</summary>
         public Host()
         {
+            Out = Console.Out;
             AddIn = new ThisAddIn { Application = App };
             Ribbon = (OwOrgChartRibbon)AddIn.CreateRibbonExtensibilityObject();
             CustomUI = XDocument.Parse(Ribbon.GetCustomUI("Microsoft.Visio.Drawing"));
@@ -136,7 +203,16 @@ namespace VisioHost
                                 Resource.Command_StartStatus, Resource.Command_StartUndo);
         }
 
+        /// <summary>Presses Configure Data and, in the mapping form, picks "Field=Column" for each given field, then OK.</summary>
+        public void ConfigureData(params string[] picks)
+        {
+            Dialogs.MappingPicks = picks;
+            Press("owConfigureData");
+        }
+
         public void Shutdown() => AddIn.ThisAddIn_Shutdown(App, EventArgs.Empty);
+
+        public void Dispose() => Dialogs.Dispose();
 
         private static string _cell(Shape s, string name) =>
             s.get_CellExistsU(name, 0) != 0 ? s.CellsU[name].get_ResultStrU(VisUnitCodes.visUnitsString) : "";
@@ -157,8 +233,9 @@ namespace VisioHost
                         sb.Append(" " + string.Join(" ", s.Connects.Cast<Connect>().Select(c => (c.FromPart == (short)VisFromParts.visBegin ? "from " : "to ") + c.ToSheet.ID)));
                     else
                         sb.Append(" \"" + (_cell(s, "Prop.owName") != "" ? _cell(s, "Prop.owName") : s.Text) + "\" at " + _num(s, "PinX") + "," + _num(s, "PinY") + " size " + _num(s, "Width") + "x" + _num(s, "Height"));
-                    if (Drawing.DataRecordsets.Count > 0 && s.GetLinkedDataRow(Drawing.DataRecordsets[1].ID) > 0)
-                        sb.Append(" row " + s.GetLinkedDataRow(Drawing.DataRecordsets[1].ID));
+                    s.GetLinkedDataRecordsetIDs(out Array recordsets);
+                    if (recordsets.Length > 0)
+                        sb.Append(" row " + s.GetLinkedDataRow((int)recordsets.GetValue(0)));
                     sb.AppendLine();
                 }
             }
@@ -175,6 +252,8 @@ namespace VisioHost
             switch (w[0])
             {
                 case "press": Press(w[1]); break;
+                case "map": ConfigureData(w.Skip(1).ToArray()); break;
+                case "answer": Dialogs.Answers.Enqueue(string.Join(" ", w.Skip(1))); break;
                 case "gallery": PickGalleryItem("owLayoutGallery", int.Parse(w[1])); break;
                 case "type": Type(w[1], string.Join(" ", w.Skip(2))); break;
                 case "select": Select(w.Skip(1).Select(int.Parse).ToArray()); break;
@@ -201,6 +280,7 @@ namespace VisioHost
             foreach (string step in steps)
                 host.Step(step);
             host.Shutdown();
+            host.Dispose();
             return 0;
         }
 
