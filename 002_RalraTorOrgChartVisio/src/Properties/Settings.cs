@@ -3,8 +3,8 @@ using System.Configuration;
 namespace RalraTor.OrgChart.Visio.Properties
 {
     /// <summary>
-    /// The add-in's user settings. NodeLimit is the most data records a chart may hold; its default
-    /// is the trial limit (0 or less would mean no limit).
+    /// The add-in's settings. NodeLimit is the most data records a chart may hold; its default is the
+    /// trial limit (0 or less would mean no limit). RefreshReportPageName names the refresh report's page.
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
@@ -21,6 +21,13 @@ namespace RalraTor.OrgChart.Visio.Properties
         {
             get { return (string)this["LicenseKey"]; }
             set { this["LicenseKey"] = value; }
+        }
+
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("Refresh Report")]
+        public string RefreshReportPageName
+        {
+            get { return (string)this["RefreshReportPageName"]; }
         }
 
         [UserScopedSetting]
