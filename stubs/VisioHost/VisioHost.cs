@@ -54,7 +54,8 @@ namespace VisioHost
 
         private void _answer()
         {
-            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            // only the topmost modal dialog takes input (a refused OK opens a message box over the mapping form)
+            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().Take(1).ToList())
             {
                 if (form is DataMappingForm mappingForm && MappingPicks != null)
                 {
@@ -63,7 +64,7 @@ namespace VisioHost
                     continue;
                 }
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                string seen = form.Text + ": " + (text != null ? text.GetValue(form) : form.GetType().Name);
+                string seen = form.Text + ": " + (text != null ? text.GetValue(form) : form is ShowDataErrors report ? report.txtReport.Text : form.GetType().Name);
                 if (Seen.LastOrDefault() != seen)
                 {
                     Seen.Add(seen);
@@ -83,19 +84,34 @@ namespace VisioHost
         private static IEnumerable<Control> _controls(Control parent) =>
             parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(_controls(c)));
 
-        /// <summary>Picks "Field=Column" (e.g. "IdField=ID", "DottedReportsTo1=Dotted") and presses OK.</summary>
+        /// <summary>Picks "Field=Column" (e.g. "IdField=ID", "DottedReportsTo1=Dotted"), types "Box=text" into a text box (e.g. "IsAssistantValue=yes") and presses OK.</summary>
         private static void _pick(DataMappingForm form, string[] picks)
         {
             foreach (string pick in picks)
             {
                 string[] kv = pick.Split('=');
+                FieldInfo box = typeof(DataMappingForm).GetField("txt" + kv[0], BindingFlags.NonPublic | BindingFlags.Instance);
+                if (box != null) { ((TextBox)box.GetValue(form)).Text = kv[1]; continue; }   // e.g. "IsAssistantValue=yes"
                 var combo = (ComboBox)typeof(DataMappingForm).GetField("cbo" + kv[0], BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 combo.SelectedItem = combo.Items.Cast<DataField>().First(f => f.Name == kv[1]);
             }
-            form.AcceptDialog();
+            form.BeginInvoke((Action)form.AcceptDialog);   // after this tick, so that later ticks answer a refused OK's message box
         }
 
         public void Dispose() { _timer.Stop(); _timer.Dispose(); }
+    }
+
+    /// <summary>Records the context string of every marker event Visio delivers (what the add-in queued).</summary>
+    public class MarkerRecorder : IVisEventProc
+    {
+        private readonly Application _app;
+        public readonly List<string> Delivered = new List<string>();
+        public MarkerRecorder(Application app) { _app = app; app.EventList.AddAdvise(Application.EventMarker, this, "", "host"); }
+        public object VisEventProc(short eventCode, object source, int eventID, int eventSeqNum, object subject, object moreInfo)
+        {
+            Delivered.Add(_app[0]);
+            return true;
+        }
     }
 
     public class Host : IDisposable
@@ -108,6 +124,7 @@ namespace VisioHost
         public readonly XDocument CustomUI;
         public Document Drawing { get; private set; }
         public readonly DialogAnswerer Dialogs = new DialogAnswerer();
+        public readonly MarkerRecorder Markers;
         public TextWriter Out { get => Dialogs.Out; set => Dialogs.Out = value; }
 
         public static string AddinFolder => Path.GetDirectoryName(typeof(ThisAddIn).Assembly.Location);
@@ -117,6 +134,7 @@ namespace VisioHost
         public Host()
         {
             Out = Console.Out;
+            Markers = new MarkerRecorder(App);
             AddIn = new ThisAddIn { Application = App };
             Ribbon = (OwOrgChartRibbon)AddIn.CreateRibbonExtensibilityObject();
             CustomUI = XDocument.Parse(Ribbon.GetCustomUI("Microsoft.Visio.Drawing"));
@@ -212,6 +230,23 @@ namespace VisioHost
 
         public void Shutdown() => AddIn.ThisAddIn_Shutdown(App, EventArgs.Empty);
 
+        /// <summary>The PowerPoint presentations the add-in made: each slide's pasted pictures.</summary>
+        public static string PrintSlides()
+        {
+            var sb = new StringBuilder();
+            foreach (Microsoft.Office.Interop.PowerPoint.Application ppt in Microsoft.Office.Interop.PowerPoint.Application.Started)
+                foreach (Microsoft.Office.Interop.PowerPoint.Presentation pres in ppt.Presentations)
+                {
+                    sb.AppendLine("presentation " + pres.PageSetup.SlideWidth + "x" + pres.PageSetup.SlideHeight + " pt, " + pres.Slides.Count + " slides" + (ppt.Visible == MsoTriState.msoTrue ? ", visible" : ""));
+                    int i = 0;
+                    foreach (Microsoft.Office.Interop.PowerPoint.Slide slide in pres.Slides)
+                        sb.AppendLine("  slide " + ++i + " " + slide.Layout + ": " + string.Join("; ", slide.Shapes.Cast<Microsoft.Office.Interop.PowerPoint.Shape>()
+                            .Select(p => "page " + p.PageName + " (" + p.ShapeCount + " shapes) " + p.Width.ToString("0.#", CultureInfo.InvariantCulture) + "x" + p.Height.ToString("0.#", CultureInfo.InvariantCulture)
+                                         + " at " + p.Left.ToString("0.#", CultureInfo.InvariantCulture) + "," + p.Top.ToString("0.#", CultureInfo.InvariantCulture))));
+                }
+            return sb.ToString();
+        }
+
         public void Dispose() => Dialogs.Dispose();
 
         private static string _cell(Shape s, string name) =>
@@ -265,6 +300,15 @@ namespace VisioHost
                 case "edit": File.Copy(w[1], Drawing.DataRecordsets[1].DataConnection.FileName, true); break;
                 case "print": Out.Write(PrintPages()); break;
                 case "docmd": Out.WriteLine("Visio commands: " + string.Join(",", App.DoCmdHistory)); break;
+                case "new": Drawing = App.Documents.Add(w.Length > 1 && w[1] == "blank" ? "" : TemplatePath); break;
+                case "open": Drawing = App.Documents.Open(w.Length > 1 ? w[1] : TemplatePath); break;
+                case "close": App.ActiveDocument.Close(); Drawing = App.ActiveDocument; break;
+                case "window": App.Windows[int.Parse(w[1]) - 1].Activate(); Drawing = App.ActiveDocument; break;
+                case "shutdown": Shutdown(); break;
+                case "tab": Out.WriteLine("tab " + (_call((string)_control("owMainTab").Attribute("getVisible"), new RibbonControl("owMainTab")).Equals(true) ? "shown" : "hidden") + ", active tab " + RibbonUI.ActiveTab + ", org-chart drawings " + OwApp.Count + ", active drawing " + App.ActiveDocument?.Name); break;
+                case "callback": Out.WriteLine(w[1] + " " + w[2] + " = " + Callback(w[1], w[2])); break;
+                case "markers": Out.WriteLine("marker events: " + string.Join(", ", Markers.Delivered)); break;
+                case "slides": Out.Write(PrintSlides()); break;
                 default: Out.WriteLine("unknown step " + w[0]); break;
             }
         }

@@ -132,7 +132,7 @@ namespace RalraTor.OrgChart.Visio.UI
                     msg = Resource.DataMappingErrors_NameNotMapped;
                     break;
                 case DataMappingErrors.ReportsToIdNotMapped:
-                    msg = Resource.DataMappingErrors_IdNotMapped;
+                    msg = Resource.DataMappingErrors_ReportsToIdNotMapped;
                     break;
                 case DataMappingErrors.IdAndReportsToIdIdentical:
                     msg = Resource.DataMappingErrors_IdAndReportsToIdIdentical;

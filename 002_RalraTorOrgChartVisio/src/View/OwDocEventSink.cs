@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Visio;
 
@@ -50,14 +51,15 @@ namespace RalraTor.OrgChart.Visio.View {
             _beforeDocClosedEvent = null;
         }
 
-        private void _setupDataRecordsetEvents() {
-            if (_owDoc.Document.DataRecordsets.Count == 0) {
-                if (_dataRecordsetChanged != null) _dataRecordsetChanged.Delete();
-                _dataRecordsetChanged = null;
+        private void _setupDataRecordsetEvents(object leaving = null) {
+            if (_dataRecordsetChanged != null) _dataRecordsetChanged.Delete();
+            _dataRecordsetChanged = null;
+            DataRecordset drs = _owDoc.Document.DataRecordsets.Cast<DataRecordset>().FirstOrDefault(r => r != leaving);
+            if (drs == null) {
                 _visDrEvents = null;
                 return;
             }
-            _visDrEvents = _owDoc.Document.DataRecordsets[1].EventList;
+            _visDrEvents = drs.EventList;
             _dataRecordsetChanged = _visDrEvents.AddAdvise(evtDataRecordsetChanges, this, string.Empty, "owDataRecordsetChanged");
         }
 
@@ -87,7 +89,7 @@ namespace RalraTor.OrgChart.Visio.View {
                         break;
 
                     case evtDataRecordsetDelete:
-                        _setupDataRecordsetEvents();
+                        _setupDataRecordsetEvents(subject);
                         break;
 
                     case evtDataRecordsetChanges:

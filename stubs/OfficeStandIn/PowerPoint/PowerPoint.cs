@@ -34,7 +34,11 @@ namespace Microsoft.Office.Interop.PowerPoint
         public Application()
         {
             _presentations = new Presentations(this);
+            Started.Add(this);
         }
+
+        /// <summary>Stand-in extra: every PowerPoint application made in this process, oldest first.</summary>
+        public static readonly List<Application> Started = new List<Application>();
 
         public MsoTriState Visible { get; set; } = MsoTriState.msoFalse;
 
@@ -173,6 +177,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             shp.Width = (float)(content.Width * 72.0);
             shp.Height = (float)(content.Height * 72.0);
             shp.ShapeCount = content.ShapeCount;
+            shp.PageName = content.PageName;
             shp.LockAspectRatio = MsoTriState.msoTrue;
             shp.Left = (setup.SlideWidth - shp.Width) / 2f;
             shp.Top = (setup.SlideHeight - shp.Height) / 2f;
@@ -237,5 +242,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public float Top { get; set; }
         /// <summary>Stand-in extra: how many Visio shapes the pasted drawing held.</summary>
         public int ShapeCount { get; internal set; }
+        /// <summary>Stand-in extra: the name of the Visio page the pasted drawing was copied from.</summary>
+        public string PageName { get; internal set; }
     }
 }

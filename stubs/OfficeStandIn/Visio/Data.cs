@@ -2,7 +2,7 @@
 // Data recordsets read from CSV files (first line = column names). Numeric columns (every
 // non-empty value a number) come back as double, empty cells as DBNull, others as string. Row IDs
 // are 1, 2, 3, ... in file order; Refresh re-reads the file (row k keeps ID k), updates the linked
-// shapes and raises the recordset-changed event.
+// shapes (a shape whose row is gone is unlinked) and raises the recordset-changed event.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -109,15 +109,18 @@ namespace Microsoft.Office.Interop.Visio
             return (object[])values.Clone();
         }
 
-        /// <summary>Re-reads the file, refills the linked shapes' Prop rows and raises visEvtMod + visEvtDataRecordset.</summary>
+        /// <summary>Re-reads the file, refills the linked shapes' Prop rows (unlinks those whose row is gone) and raises visEvtMod + visEvtDataRecordset.</summary>
         public void Refresh()
         {
             if (_deleted) throw new COMException("The data recordset has been deleted.");
             _read();
             foreach (Page p in _doc.Pages)
                 foreach (Shape s in p.Surface.AllShapes().ToList())
-                    if (s.Links.TryGetValue(ID, out int row) && _rows.ContainsKey(row))
-                        s.FillFromDataRow(this, row);
+                    if (s.Links.TryGetValue(ID, out int row))
+                    {
+                        if (_rows.ContainsKey(row)) s.FillFromDataRow(this, row);
+                        else s.Links.Remove(ID);   // its row is gone: the shape keeps its data, unlinked
+                    }
             short code = (short)((int)VisEventCodes.visEvtMod + (int)VisEventCodes.visEvtDataRecordset);
             _eventList.Fire(code, this, null);
             _doc.EventList.Fire(code, this, null);
