@@ -48,8 +48,7 @@ namespace OrgChart.Tests.Presentation
                 host.NewDrawing();
                 string[] textCallbacks = { "getLabel", "getTitle", "getScreentip", "getDescription", "getTarget" };
 
-                // The backstage task group's heading is the one text the code has none for; its category carries "Support".
-                string[] empty = host.CustomUI.Descendants().Where(e => (string)e.Attribute("id") != "owSupportTasks")
+                string[] empty = host.CustomUI.Descendants()
                     .SelectMany(e => textCallbacks.Where(a => e.Attribute(a) != null).Select(a => new { id = (string)e.Attribute("id"), a }))
                     .Where(c => string.IsNullOrEmpty(host.Callback(c.a, c.id)))
                     .Select(c => c.a + " " + c.id).ToArray();
