@@ -519,7 +519,7 @@ namespace RalraTor.OrgChart.Visio.View
 				Dictionary<string, OwPositionShape> dictSupsToLayout = new Dictionary<string, OwPositionShape>();
 
 				foreach (OwPositionShape opShp in from o in opshps
-												  orderby o.OrgLevel
+												  orderby o.OrgLevel descending
 												  select o)
 				{
 					ls = opShp.LayoutStyleObject;
@@ -606,7 +606,7 @@ namespace RalraTor.OrgChart.Visio.View
 				Dictionary<string, OwPositionShape> dictSupsToLayout = new Dictionary<string, OwPositionShape>();
 
 				foreach (OwPositionShape opShp in from o in opShps
-												  orderby o.OrgLevel
+												  orderby o.OrgLevel descending
 												  select o)
 				{
 					ls.Layout(opShp, _settings);
@@ -767,7 +767,7 @@ namespace RalraTor.OrgChart.Visio.View
 
 				List<PositionShapeTreeNode> allnodes = tree.GetAllFilteredPositionShapeNodes(true, HasChildren);
 				var pstnodes = from n in allnodes
-							   orderby n.DescendantCount() descending
+							   orderby n.DescendantCount() ascending
 							   select n;
 				
 				this._settings.SetOrgchartSettings();

@@ -225,6 +225,7 @@ namespace RalraTor.OrgChart.Visio.View
                 {
                     total += _cols[i].Widest();
                 }
+                if (ColumnCt % 2 == 1) total += _cols[iHalf].Widest() * 0.5; // odd count (fewer children than columns): the middle line runs through the middle column
                 return total;
             }
         }
