@@ -165,7 +165,7 @@ namespace RalraTor.OrgChart.Visio.View
 
                 // The double-click formula is cleared only when it exactly matches this text; any
                 // other formula is left as it is.
-                if (formula == "HYPERLINK(\"\",Hyperlink." + linkname + ".SubAddress)") shp["EventDblClick"].FormulaForceU = ""; //only delete if fits our formula
+                if (formula == "HYPERLINK(\"\",Hyperlink." + linkname + ".SubAddress,Hyperlink." + linkname + ".ExtraInfo)") shp["EventDblClick"].FormulaForceU = ""; //only delete if fits our formula
             }
             // The return marker is removed even when no link of that name was found.
             _deleteReturnLinkUserRow(shp);

@@ -818,6 +818,7 @@ namespace RalraTor.OrgChart.Visio.View
 
                 // Always do a tidyup call here
                 LayoutManager owLayoutMgr = new LayoutManager(opShps[0].Shape.ContainingPage);
+                owLayoutMgr.ForceLayout = true;
                 owLayoutMgr.LayoutSelection(opShps);
                 if (!expandOnNewPage && opShps!=null && opShps.Count>0)
                 {

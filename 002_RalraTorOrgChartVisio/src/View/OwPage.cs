@@ -90,7 +90,7 @@ namespace RalraTor.OrgChart.Visio.View
                         if (visShpRootOnNewPage != null)
                         {
                             opsNewRootPosition = new OwPositionShape(visShpRootOnNewPage);
-                            LayoutManager lm = new LayoutManager(_visPg);
+                            LayoutManager lm = new LayoutManager(retVal);
                             lm.ForceLayout = true;
                             if (opsNewRootPosition.DirectReportCt <= 6) { lm.LayoutHorizontal(opsNewRootPosition); }
                            else { lm.Layout(opsNewRootPosition, LayoutStyleTypes.Columns_4); }
@@ -323,7 +323,7 @@ namespace RalraTor.OrgChart.Visio.View
              // mark position shapes as expanded, to skip time consuming reconnecting process happend during layouting
              foreach (int shapeid in updatedShapes)
              {
-                 Shape s = _visPg.GetShapeByIdSafe(shapeid);
+                 Shape s = visPg.GetShapeByIdSafe(shapeid);
                  if (OwPositionShape.IsPositionShape(s))
                  {
                      OwPositionShape ops = new OwPositionShape(s);

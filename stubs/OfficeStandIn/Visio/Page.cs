@@ -390,7 +390,14 @@ namespace Microsoft.Office.Interop.Visio
             Clear();
         }
 
-        public void DeleteEx(short DelFlags) => Delete();
+        /// <summary>DelFlags 1 (visDeleteHealConnectors): the connectors glued to the deleted shapes are deleted too.</summary>
+        public void DeleteEx(short DelFlags)
+        {
+            List<Shape> glued = (DelFlags & 1) == 0 ? new List<Shape>()
+                : Visible.SelectMany(s => s.SelfAndDescendants()).SelectMany(s => s.IncomingConnectors).Distinct().ToList();
+            Delete();
+            foreach (Shape c in glued) if (!c.IsDeleted) c.DeleteCore();
+        }
 
         /// <summary>Moves the selected shapes (their pins; 1-D shapes: their unglued ends).</summary>
         public void Move(double dx, double dy, object UnitsNameOrCode = null)
