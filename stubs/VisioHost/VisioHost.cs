@@ -249,8 +249,7 @@ namespace VisioHost
 
         public void Dispose() => Dialogs.Dispose();
 
-        private static string _cell(Shape s, string name) =>
-            s.get_CellExistsU(name, 0) != 0 ? s.CellsU[name].get_ResultStrU(VisUnitCodes.visUnitsString) : "";
+        private static string _cell(Shape s, string name) => RalraTor.OrgChart.Visio.Extensions.ShapeExtensions.ResultStrOrNull(s, name) ?? "";
 
         private static string _num(Shape s, string name) =>
             s.CellsU[name].ResultIU.ToString("0.###", CultureInfo.InvariantCulture);

@@ -60,9 +60,15 @@ namespace OrgChart.Tests.Helpers
         public static int[] RowsOnPage(Host host, Page page = null)
         {
             Page pg = page ?? host.App.ActivePage;
+            return Rows(host, pg.Shapes).Where(r => r > 0).ToArray();
+        }
+
+        /// <summary>The data rows the shapes are linked to (0 for a shape not linked), in ascending order.</summary>
+        public static int[] Rows(Host host, System.Collections.IEnumerable shapes)
+        {
             int rs = host.Drawing.DataRecordsets[1].ID;
-            return pg.Shapes.Cast<Shape>().Select(s => { s.GetLinkedDataRecordsetIDs(out System.Array r); return r.Length > 0 ? s.GetLinkedDataRow(rs) : 0; })
-                     .Where(r => r > 0).OrderBy(r => r).ToArray();
+            return shapes.Cast<Shape>().Select(s => { s.GetLinkedDataRecordsetIDs(out System.Array r); return r.Length > 0 ? s.GetLinkedDataRow(rs) : 0; })
+                         .OrderBy(r => r).ToArray();
         }
     }
 }

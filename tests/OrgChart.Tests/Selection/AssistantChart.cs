@@ -30,11 +30,6 @@ namespace OrgChart.Tests.Selection
         public static int[] Ids(Host host, params int[] rows) => rows.Select(r => Charts.PositionOfRow(host, r).ID).ToArray();
 
         /// <summary>The data rows of the linked shapes in a selection, in ascending order.</summary>
-        public static int[] Rows(Host host, Microsoft.Office.Interop.Visio.Selection sel)
-        {
-            int rs = host.Drawing.DataRecordsets[1].ID;
-            return sel.Cast<Shape>().Select(s => { s.GetLinkedDataRecordsetIDs(out Array r); return r.Length > 0 ? s.GetLinkedDataRow(rs) : 0; })
-                      .OrderBy(r => r).ToArray();
-        }
+        public static int[] Rows(Host host, Microsoft.Office.Interop.Visio.Selection sel) => Charts.Rows(host, sel);
     }
 }
