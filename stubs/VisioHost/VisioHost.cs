@@ -116,7 +116,6 @@ namespace VisioHost
 
     public class Host : IDisposable
     {
-        public const string CommandPrefix = "RalraTor.OrgChart.Visio.Commands.";
         public readonly ApplicationClass App = new ApplicationClass();
         public readonly ThisAddIn AddIn;
         public readonly OwOrgChartRibbon Ribbon;
@@ -200,10 +199,11 @@ namespace VisioHost
         public Shape DragRow(int rowId, double x = 1, double y = 1) =>
             App.ActivePage.DropLinked(Drawing.Masters["Position"], x, y, Drawing.DataRecordsets[1].ID, rowId);
 
-        /// <summary>Runs a shape's menu command: its action queues the marker event.</summary>
-        public void MenuCommand(string command, int shapeId = 0)
+        /// <summary>Right-clicks a shape and picks its menu item for the command, as Visio does: the shape is selected and its Actions row's formula runs.</summary>
+        public void MenuCommand(string command, int shapeId)
         {
-            App.QueueMarkerEvent(CommandPrefix + command + (shapeId > 0 ? "|" + shapeId : ""));
+            Select(shapeId);
+            App.ActivePage.Shapes.get_ItemFromID(shapeId).get_CellsU("Actions.ow" + command + ".Action").Trigger();
             App.PumpMarkerEvents();
         }
 
@@ -292,7 +292,7 @@ namespace VisioHost
                 case "type": Type(w[1], string.Join(" ", w.Skip(2))); break;
                 case "select": Select(w.Skip(1).Select(int.Parse).ToArray()); break;
                 case "drag": Out.WriteLine("dropped " + DragRow(int.Parse(w[1])).ID); break;
-                case "menu": MenuCommand(w[1], w.Length > 2 ? int.Parse(w[2]) : 0); break;
+                case "menu": MenuCommand(w[1], int.Parse(w[2])); break;
                 case "pick": PickInDataTreeForm(int.Parse(w[1]), int.Parse(w[2]), w.Length > 3 ? w[3] : ""); break;
                 case "label": Out.WriteLine(w[1] + " = " + Label(w[1])); break;
                 case "page": SwitchPage(string.Join(" ", w.Skip(1))); break;

@@ -204,6 +204,14 @@ namespace Microsoft.Office.Interop.Visio
             return _value;
         }
 
+        /// <summary>Evaluates the formula now, whatever functions it holds (Visio does so when a shape's menu item or an event cell fires).</summary>
+        public void Trigger()
+        {
+            if (_parsed?.Root == null) return;
+            try { FormulaEvaluator.Evaluate(_parsed, Owner); }
+            catch (EvalException) { }
+        }
+
         internal void SetFormula(string formula)
         {
             SetFormulaCore(formula, true);

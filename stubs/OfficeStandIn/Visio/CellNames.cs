@@ -1,6 +1,6 @@
 // Stand-in for the host program (Microsoft Visio), NOT the real Visio interop assembly.
 // The stand-in's ShapeSheet layout: which cell names exist, at which (section, row, column), and
-// their default formulas; and the parsing of cell names such as "Prop.owKey.Label",
+// their default formulas; and the parsing of cell names such as "Prop.owKey.Label", "Actions.owCollapse.Action",
 // "User.owField01", "Connections.owTopCenter.X", "Geometry1.X2" or "Char.Size".
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,7 @@ namespace Microsoft.Office.Interop.Visio.StandIn
         internal const short SecUser = (short)VisSectionIndices.visSectionUser;
         internal const short SecHyperlink = (short)VisSectionIndices.visSectionHyperlink;
         internal const short SecConnection = (short)VisSectionIndices.visSectionConnectionPts;
+        internal const short SecAction = (short)VisSectionIndices.visSectionAction;
         internal const short SecFirstGeometry = (short)VisSectionIndices.visSectionFirstComponent;
         internal const short SecLastGeometry = SecFirstGeometry + 99;
 
@@ -59,6 +60,8 @@ namespace Microsoft.Office.Interop.Visio.StandIn
         internal static readonly string[] HyperlinkDefaults = { "", "", "", "", "", "0", "0", "0", "0" };
         internal static readonly string[] ConnectionColumns = { "X", "Y", "DirX", "DirY", "Type", "D" };
         internal static readonly string[] ConnectionDefaults = { "0", "0", "0", "0", "0", "0" };
+        internal static readonly string[] ActionColumns = { "Action", "Menu" };
+        internal static readonly string[] ActionDefaults = { "0", "" };
         internal static readonly string[] GeometryComponentColumns = { "NoFill", "NoLine", "NoShow", "NoSnap" };
         internal static readonly string[] GeometryVertexColumns = { "X", "Y", "A", "B", "C", "D" };
 
@@ -193,13 +196,13 @@ namespace Microsoft.Office.Interop.Visio.StandIn
         internal static StdCell StdBySrc(short sec, short row, short col) => _bySrc.TryGetValue(Key(sec, row, col), out var c) ? c : null;
 
         internal static bool IsListSection(short sec) =>
-            sec == SecProp || sec == SecUser || sec == SecHyperlink || sec == SecConnection || IsGeometry(sec);
+            IsNamedRowSection(sec) || IsGeometry(sec);
 
         internal static bool IsGeometry(short sec) => sec >= SecFirstGeometry && sec <= SecLastGeometry;
 
         /// <summary>True for the list sections whose rows carry names.</summary>
         internal static bool IsNamedRowSection(short sec) =>
-            sec == SecProp || sec == SecUser || sec == SecHyperlink || sec == SecConnection;
+            sec == SecProp || sec == SecUser || sec == SecHyperlink || sec == SecConnection || sec == SecAction;
 
         internal static string[] Columns(short sec, int rowIndex)
         {
@@ -207,6 +210,7 @@ namespace Microsoft.Office.Interop.Visio.StandIn
             if (sec == SecUser) return UserColumns;
             if (sec == SecHyperlink) return HyperlinkColumns;
             if (sec == SecConnection) return ConnectionColumns;
+            if (sec == SecAction) return ActionColumns;
             if (IsGeometry(sec)) return rowIndex == 0 ? GeometryComponentColumns : GeometryVertexColumns;
             return null;
         }
@@ -218,6 +222,7 @@ namespace Microsoft.Office.Interop.Visio.StandIn
             else if (sec == SecUser) defs = UserDefaults;
             else if (sec == SecHyperlink) defs = HyperlinkDefaults;
             else if (sec == SecConnection) defs = ConnectionDefaults;
+            else if (sec == SecAction) defs = ActionDefaults;
             if (defs != null && col >= 0 && col < defs.Length) return defs[col];
             return "0";
         }
@@ -228,6 +233,7 @@ namespace Microsoft.Office.Interop.Visio.StandIn
             if (sec == SecUser) return "User";
             if (sec == SecHyperlink) return "Hyperlink";
             if (sec == SecConnection) return "Connections";
+            if (sec == SecAction) return "Actions";
             if (IsGeometry(sec)) return "Geometry" + (sec - SecFirstGeometry + 1).ToString(CultureInfo.InvariantCulture);
             return null;
         }
@@ -238,6 +244,7 @@ namespace Microsoft.Office.Interop.Visio.StandIn
             if (prefix.Equals("User", StringComparison.OrdinalIgnoreCase)) return SecUser;
             if (prefix.Equals("Hyperlink", StringComparison.OrdinalIgnoreCase)) return SecHyperlink;
             if (prefix.Equals("Connections", StringComparison.OrdinalIgnoreCase)) return SecConnection;
+            if (prefix.Equals("Actions", StringComparison.OrdinalIgnoreCase)) return SecAction;
             if (prefix.StartsWith("Geometry", StringComparison.OrdinalIgnoreCase)
                 && int.TryParse(prefix.Substring(8), NumberStyles.None, CultureInfo.InvariantCulture, out int n)
                 && n >= 1 && n <= 100)

@@ -15,6 +15,7 @@ namespace Microsoft.Office.Interop.Visio
         visSectionUser = 6,
         visSectionHyperlink = 7,
         visSectionConnectionPts = 8,
+        visSectionAction = 9,
         /// <summary>Geometry1; GeometryN is visSectionFirstComponent + N - 1.</summary>
         visSectionFirstComponent = 20,
     }

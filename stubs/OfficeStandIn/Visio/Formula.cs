@@ -7,7 +7,8 @@
 // document (TheDoc!User.x), and the functions listed in FormulaParser.Known (TEXTWIDTH and
 // TEXTHEIGHT approximately: half the font size per character, 1.2 times it per line). A formula
 // using any other function (_XFTRIGGER, HYPERLINK, ...) is stored verbatim and keeps its last
-// result.
+// result. Cell.Trigger evaluates a formula whatever it holds: there QUEUEMARKEREVENT(text) queues a
+// marker event and ID() is the shape's ID.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -577,6 +578,9 @@ namespace Microsoft.Office.Interop.Visio.StandIn
                 case "TEXTWIDTH":
                 case "TEXTHEIGHT":
                     return _textExtent(f, ctx);
+                case "ID": return (double)ctx.Sheet.ID;
+                case "QUEUEMARKEREVENT":
+                    return (double)(ctx.Sheet.Application ?? throw new EvalException("No application")).QueueMarkerEvent(ToText(_arg(f, 0, ctx)));
             }
             throw new EvalException("Unknown function " + f.Name);
         }

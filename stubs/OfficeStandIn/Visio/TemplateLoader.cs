@@ -13,6 +13,7 @@
 //     <Prop name="owKey" Label='"Key"' Type="0" Invisible="0"/>   is a column of the row, holding a formula
 //     <Connection name="owTopCenter" X="Width*0.5" Y="Height"/>
 //     <Hyperlink name="owHyperlink" Description='""'/>
+//     <Action name="owCollapse" Menu='"Collapse"' Action='QUEUEMARKEREVENT("..."&ID())'/>   a shape menu item
 //     <Geometry NoFill="0"> <Vertex X="0" Y="0"/> ... </Geometry>  the next GeometryN section
 //     <Shape .../>                                        subshapes (a shape with subshapes is a group)
 //   </Shape>
@@ -116,9 +117,10 @@ namespace Microsoft.Office.Interop.Visio.StandIn
                     case "User":
                     case "Hyperlink":
                     case "Connection":
+                    case "Action":
                         {
                             short sec = kind == "Prop" ? CellNames.SecProp : kind == "User" ? CellNames.SecUser
-                                : kind == "Hyperlink" ? CellNames.SecHyperlink : CellNames.SecConnection;
+                                : kind == "Hyperlink" ? CellNames.SecHyperlink : kind == "Action" ? CellNames.SecAction : CellNames.SecConnection;
                             short row = sh.Store.AddRow(sec, (string)c.Attribute("name"));
                             string[] cols = CellNames.Columns(sec, row);
                             foreach (XAttribute a in c.Attributes())

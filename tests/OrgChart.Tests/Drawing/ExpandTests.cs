@@ -9,7 +9,7 @@ using static OrgChart.Tests.Drawing.StartDrawingTests;
 
 namespace OrgChart.Tests.Drawing
 {
-    /// <summary>Expand on the page / on a new page, from the ribbon and from a shape's menu.</summary>
+    /// <summary>Expand on the page / on a new page, from the ribbon and from a shape's menu (the template's Actions rows).</summary>
     public class ExpandTests
     {
         private static double Cell(Shape s, string name) => s.CellsU[name].ResultIU;
