@@ -15,7 +15,9 @@ namespace OrgChart.Tests.Presentation
     public class BackstageTests : IDisposable
     {
         // Tracing is process-wide: a test that turns it on must not leave error boxes on for the tests after it.
-        public void Dispose()
+        public void Dispose() => TracingOff();
+
+        internal static void TracingOff()
         {
             Tracer.WantTracing(false, string.Empty, ToolsClass.enumErrorLevelToShow.None, ToolsClass.enumTraceLevelToShow.None);
             ToolsClass.CurrentErrorLevelToShow = ToolsClass.enumErrorLevelToShow.None;

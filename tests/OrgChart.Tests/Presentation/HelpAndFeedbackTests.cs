@@ -2,11 +2,9 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
-using RalraTor.OrgChart.Tools;
 using RalraTor.OrgChart.Visio;
 using VisioHost;
 using Xunit;
-using ToolsClass = RalraTor.OrgChart.Tools.Tools;
 
 namespace OrgChart.Tests.Presentation
 {
@@ -14,12 +12,7 @@ namespace OrgChart.Tests.Presentation
     // so these tests see what Help and Feedback hand it without anything being opened.
     public class HelpAndFeedbackTests : IDisposable
     {
-        public void Dispose()
-        {
-            Tracer.WantTracing(false, string.Empty, ToolsClass.enumErrorLevelToShow.None, ToolsClass.enumTraceLevelToShow.None);
-            ToolsClass.CurrentErrorLevelToShow = ToolsClass.enumErrorLevelToShow.None;
-            ToolsClass.CurrentTraceLevelToShow = ToolsClass.enumTraceLevelToShow.None;
-        }
+        public void Dispose() => BackstageTests.TracingOff();
 
         [Theory]
         [InlineData("owHelp")]
