@@ -122,6 +122,12 @@ namespace RalraTor.OrgChart.CustomControls
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             double dvalue = (double)value;
+            string str = (parameter != null) ? ((string)parameter).ToLower() : string.Empty;
+
+            if (str == "pt")
+                return (dvalue * 72.0 / 96.0);
+            else if (str != "px")
+                return (dvalue);
             return (dvalue * 96.0 / 72.0);
         }
 

@@ -107,7 +107,13 @@ namespace RalraTor.OrgChart.CustomControls
          */
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
                                                           "Value", typeof(double),
-                                                          typeof(SpinControl), new PropertyMetadata(1.0));
+                                                          typeof(SpinControl), new PropertyMetadata(1.0, null, OnCoerceValue));
+
+        private static object OnCoerceValue(DependencyObject d, object value)
+        {
+            SpinControl spin = (SpinControl)d;
+            return Math.Min(spin._maxval, Math.Max(spin._minval, (double)value));
+        }
 
         private void UpButton_Click(object sender, RoutedEventArgs e)
         {

@@ -60,7 +60,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 
         private int[] _getBlackShades()
         {
-            return new[] { 50, 35, 15, 25, 5 };
+            return new[] { 50, 35, 25, 15, 5 };
         }
 
         private int[] _getGeneralShades()
