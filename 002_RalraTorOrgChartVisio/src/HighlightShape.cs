@@ -48,13 +48,22 @@ namespace RalraTor.OrgChart.Visio
 			Selection sel = _visPage.CreateSelection(VisSelectionTypes.visSelTypeEmpty,
 				VisSelectMode.visSelModeSkipSuper, Type.Missing);
 
+			List<Shape> subshapeHLs = new List<Shape>();
 			foreach (Shape shpHL in _visPage.Shapes)
 			{
 				if (shpHL.get_CellExistsU("User.Class_HighlightShape", (short)VisExistsFlags.visExistsAnywhere) != 0)
 				{
 					sel.Select(shpHL, (short)VisSelectArgs.visSelect);
 				}
+				// highlights made as subshapes sit in their group targets
+				foreach (Shape subHL in shpHL.Shapes)
+				{
+					if (subHL.get_CellExistsU("User.Class_HighlightShape", (short)VisExistsFlags.visExistsAnywhere) != 0)
+						subshapeHLs.Add(subHL);
+				}
 			}
+			foreach (Shape subHL in subshapeHLs)
+				subHL.Delete();
 
 			if (sel.Count > 0)
 				sel.Delete();

@@ -215,7 +215,7 @@ namespace RalraTor.OrgChart.Visio.Data
                 {
                     case 0:
                         // It's either an orphan or a top node
-                        if (nd.ParentOrgId.Trim().Length == 0)
+                        if (String.IsNullOrWhiteSpace(nd.ParentOrgId))
                         {
                             nd.IsTopNode = true;
                             nd.Level = TopLevel;

@@ -200,12 +200,15 @@ namespace RalraTor.OrgChart.Visio.Data
 				strReader = new StringReader(xmlText);
 				xmlReader = new XmlTextReader(strReader);
 				xmlReader.XmlResolver = null;
+				xmlReader.WhitespaceHandling = WhitespaceHandling.None;
 				strWriter = new StringWriter();
 				xmlWriter = new XmlTextWriter(strWriter);
 
 				xmlWriter.Formatting = Formatting.Indented;
 
-				while (xmlReader.Read())
+				// WriteNode moves the reader past the node it wrote
+				xmlReader.Read();
+				while (!xmlReader.EOF)
 				{
 					xmlWriter.WriteNode(xmlReader, true);
 				}

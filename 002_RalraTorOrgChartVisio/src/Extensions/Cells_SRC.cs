@@ -213,9 +213,17 @@ namespace RalraTor.OrgChart.Visio.Extensions
             Array ssrcArray;
             Array unitsArray;
             this._getResultArrays(out ssrcArray, out unitsArray);
+            // a shape reads its own cells: three shorts (section, row, cell) a cell, no shape ID
+            Array srcArray = Array.CreateInstance(typeof(System.Int16), this.Count * 3);
+            for (int i = 0; i < this.Count; i++)
+            {
+                srcArray.SetValue(this[i].Src.SectionIndex, 3 * i);
+                srcArray.SetValue(this[i].Src.RowIndex, 3 * i + 1);
+                srcArray.SetValue(this[i].Src.CellIndex, 3 * i + 2);
+            }
 
             Array results;
-            visShape.GetResults(ref ssrcArray, 0, ref unitsArray, out results);
+            visShape.GetResults(ref srcArray, 0, ref unitsArray, out results);
             //the GetResults method provides the results in the same order they go into the method
             //so we can store them in an array bare with all the information
             this._assignValuesDouble(results);

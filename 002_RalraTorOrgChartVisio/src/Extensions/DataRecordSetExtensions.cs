@@ -80,7 +80,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
         }
         public static int[] ReportsToNoRecords(this DataRecordset recset, string colnameReportsToId)
         {
-            string formula = colnameReportsToId + @"=NULL";
+            string formula = @"[" + colnameReportsToId + @"]=NULL";
             Array ids = recset.GetDataRowIDs(formula);
             return (int[])ids;
         }

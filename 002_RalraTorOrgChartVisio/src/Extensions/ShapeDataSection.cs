@@ -23,7 +23,6 @@ namespace RalraTor.OrgChart.Visio.Extensions
             // its master.
             if (visShp.SectionExists[SecProp, 1] == Convert.ToInt16(false))
             {
-                yield return null;
                 yield break;
             }
 

@@ -224,7 +224,7 @@ namespace RalraTor.OrgChart.Visio.Format
         var visShp = opshps[0].Shape;
         _setFontLookupList(visShp.Document);
 
-        _setTranslatedValsAndFormulas(fms);
+        _setTranslatedValsAndFormulas(fms.FilteredFields(true));
 
         foreach (View.OwPositionShape opshp in opshps)
         {
@@ -330,6 +330,7 @@ namespace RalraTor.OrgChart.Visio.Format
           }
 
           var j = 0;
+          var k = 0; // index among the text fields, as _valsAndFrmls holds them
           foreach (FieldFormatBase fb in filteredFms)
           {
             if (fb.GetType() == typeof(TextFieldFormat))
@@ -337,7 +338,7 @@ namespace RalraTor.OrgChart.Visio.Format
               if (fb is TextFieldFormat tff)
               {
                 shpID = (short)visShp.Shapes["owField" + j.ToString("00")].ID;
-                var v_fs = _valsAndFrmls[j]; //v - val, f - formula, s - string
+                var v_fs = _valsAndFrmls[k++]; //v - val, f - formula, s - string
                 if (FormatGraphicalAttributes)
                 {
                   _multiSetter.AddFormula(shpID, VisExt.Cells_SRC.CharColor, v_fs.CharColor);

@@ -114,6 +114,7 @@ namespace RalraTor.OrgChart.Visio.Format
                 }
             }
 
+            if (_subshapeList.Contains(BackgroundSubshapeName))
             {
                 int length = arrResults.Length;
                 // The group values are the last four results, in the order they were added; in the

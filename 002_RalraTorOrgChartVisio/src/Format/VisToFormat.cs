@@ -37,7 +37,7 @@ namespace RalraTor.OrgChart.Visio.Format
       var topMargin = subshp.GetProperty(PositionSubshape.Properties.TopMargin);
       var rightMargin = subshp.GetProperty(PositionSubshape.Properties.RightMargin);
       var bottomMargin = subshp.GetProperty(PositionSubshape.Properties.BottomMargin);
-      var maxInside = Math.Round(Math.Max(leftMargin, Math.Max(topMargin, Math.Max(rightMargin, bottomMargin))) * 72);
+      var maxInside = Math.Round(Math.Max(leftMargin, Math.Max(topMargin, Math.Max(rightMargin, bottomMargin))));
       tff.BoxPadding = new Thickness(maxInside);
 
       //CharFont -- font name
@@ -66,7 +66,6 @@ namespace RalraTor.OrgChart.Visio.Format
 
       // CharSize
       var charSize = subshp.GetProperty(PositionSubshape.Properties.CharSize);
-      charSize *= 72;
       tff.CharPointSize = charSize;
 
       // FillColor

@@ -512,7 +512,8 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
       if (_owApp == null) { return null; }
       resourceUri = new Uri("/TelroRio;component/Ribbon/Images/" + image, UriKind.Relative);
       using (imageStream = Application.GetResourceStream(resourceUri).Stream) {
-        return new Bitmap(imageStream); 
+        // a Bitmap needs its stream as long as it lives: hand on a copy that doesn't
+        using (Bitmap streamBitmap = new Bitmap(imageStream)) { return new Bitmap(streamBitmap); }
       }
     }
     private static string GetResourceText(string resourceName) {

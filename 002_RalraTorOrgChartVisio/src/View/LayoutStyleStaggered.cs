@@ -55,7 +55,7 @@ namespace RalraTor.OrgChart.Visio.View
                     double YRow2                = yTopRow1
                                                   - settings.ShapeSpaceY
                                                   - row1.Max(b => b.KeyAndAsstsBlockBelowPin)
-                                                  - row2.Max(b => b.KeyAndAsstsBlockAbovePin);
+                                                  - row2.Select(b => b.KeyAndAsstsBlockAbovePin).DefaultIfEmpty().Max(); // one child: no second row
                     double xMin                 = 0.0;
                     double xRow1                = 0.0;
                     double xRow2                = 0.0;
@@ -160,7 +160,7 @@ namespace RalraTor.OrgChart.Visio.View
                         b.SetIncomingConnectorRoutStyleDefault();
                     }
 
-                    double maxBottom                                = row2.Min(b => b.KeyAndAsstsBlockBottom)
+                    double maxBottom                                = (row2.Count > 0 ? row2 : row1).Min(b => b.KeyAndAsstsBlockBottom)
                                                                       - settings.ShapeSpaceY;
 
                     foreach (OwPositionShape child in parent.GetChildren(false))

@@ -31,8 +31,6 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (layoutParent.ChildrenBlocks.Count > 0)
             {
-                _yTopOfChildren                                        -= layoutParent.ChildrenBlocks.Max(b => b.BlockAbovePin);
-
                 double x;
 
                 if (ShapesToRight)

@@ -265,7 +265,7 @@ namespace RalraTor.OrgChart.Visio.View
             this._visShp.SetResultIuIfDifferent(Cells_SRC.ShapeRouteStyle, 2d);
         }
 
-        private void _setDottedLine(bool isDottedLine)
+        public void SetDottedLine(bool isDottedLine)
         {
             if (!this._visShp.get_CellExistsAnywhereU(ShapeDataCellNames.ConnectorType))
             {

@@ -56,6 +56,7 @@ namespace RalraTor.OrgChart.Visio.View
             _dataRecordSetIndex = dataRecordSetIndex;
 
             OwPositionShape retVal = _drawDataFromTree();
+            if (retVal == null) return null; // nothing drawn: the page keeps its name
 
             string newPageName = retVal.TabName;
             if (newPageName.Trim().Length == 0) 

@@ -88,7 +88,6 @@ namespace RalraTor.OrgChart.Visio.View
         private void _addMissingShapes()
         {
             List<Tuple<DataTreeNode, PositionShapeTreeNode, DataTreeNode>> missingNodes = new List<Tuple<DataTreeNode, PositionShapeTreeNode, DataTreeNode>>();
-            if (missingNodes.Count == 0) { return; }
 
             PositionShapeTree posTree = new PositionShapeTree();
             List<PositionShapeTreeNode> pageTree = posTree.PageTree(_visPg);

@@ -97,12 +97,13 @@ namespace RalraTor.OrgChart.Visio.View
             // end.
             OwConnectorShape opconn = errantConn.Connector;
             //superior position
-            if (opconn.IsDisconnectedFromSuperior || opconn.GetSuperiorPosition().Shape.ID != errantConn.SuperiorShapeId)
+            if (opconn.IsDisconnectedFromSuperior || opconn.GetSuperiorPosition()?.Shape.ID != errantConn.SuperiorShapeId)
                 opconn.MoveBeginGluePoint(errantConn.SuperiorShapeId, ConnectionPoints.Bottom);
 
             //subordinate position
-            if (opconn.IsDisconnectedFromSubordinate || opconn.GetSubordinatePosition().Shape.ID != errantConn.SubordinateShapeId)
+            if (opconn.IsDisconnectedFromSubordinate || opconn.GetSubordinatePosition()?.Shape.ID != errantConn.SubordinateShapeId)
                 opconn.MoveEndGluePoint(errantConn.SubordinateShapeId, ConnectionPoints.Top);
+            opconn.SetDottedLine(!errantConn.NotDashed);
 
             // When the superior's layout style object is exactly LayoutStyleCompactListSimple (not
             // a subclass), the connector gets the compact-list route style and is sent behind
@@ -175,11 +176,11 @@ namespace RalraTor.OrgChart.Visio.View
             if (_incorrectConns.Count == 0) return null;
             foreach (OwConnectorShape conn in _incorrectConns)
             {
-                if (!conn.IsDisconnectedFromSubordinate && conn.GetSubordinatePosition().Shape.ID == shapeIdSub) return conn;
+                if (!conn.IsDisconnectedFromSubordinate && conn.GetSubordinatePosition()?.Shape.ID == shapeIdSub) return conn;
             }
             foreach (OwConnectorShape conn in _incorrectConns)
             {
-                if (!conn.IsDisconnectedFromSuperior && conn.GetSuperiorPosition().Shape.ID == shapeIdSuperior) return conn;
+                if (!conn.IsDisconnectedFromSuperior && conn.GetSuperiorPosition()?.Shape.ID == shapeIdSuperior) return conn;
             }
             foreach (OwConnectorShape conn in _incorrectConns)
             {
@@ -213,7 +214,8 @@ namespace RalraTor.OrgChart.Visio.View
         {
             foreach (OwConnectorShape conn in _allConns.Where(c => !c.IsDisconnected))
             {
-                if (conn.GetSuperiorPosition().Shape.ID == superiorShapeId && conn.GetSubordinatePosition().OrgId.EqualsCurrentCultureIgnoreCase(subordinateOrgId)) return true;
+                // glued at both ends, an end may still be on a shape that is no position
+                if (conn.GetSuperiorPosition()?.Shape.ID == superiorShapeId && conn.GetSubordinatePosition()?.OrgId.EqualsCurrentCultureIgnoreCase(subordinateOrgId) == true) return true;
             }
             return false;
         }

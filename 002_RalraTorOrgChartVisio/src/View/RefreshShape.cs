@@ -21,6 +21,7 @@ namespace RalraTor.OrgChart.Visio.View
         public RefreshShape(OwPositionShape opshp)
         {
             PositionShape = opshp;
+            MissingIds = new List<string>();
         }
 
     }

@@ -68,6 +68,14 @@ namespace OrgChart.Tests.Data
         }
 
         [Fact]
+        public void When_the_ReportsTo_column_is_gone_from_the_data_everyone_is_a_top()
+        {
+            DataTree tree = _tree(DataMapping.enumMappingType.ID, "ID,Name,Boss", "1,Ada,", "2,Ben,1");
+
+            Assert.Equal(new[] { "Ada", "Ben" }, tree.TopNodes.Select(n => n.Name));
+        }
+
+        [Fact]
         public void In_a_WBS_mapping_the_code_gives_the_parent()
         {
             DataTree tree = _tree(DataMapping.enumMappingType.WBS,

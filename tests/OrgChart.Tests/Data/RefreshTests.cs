@@ -155,6 +155,37 @@ namespace OrgChart.Tests.Data
         }
 
         [Fact]
+        public void A_missing_dotted_line_connector_comes_back_dotted()
+        {
+            using (Host host = Charts.Drawn())   // Eve also reports to Cleo on a dotted line
+            {
+                Shape _between(Page pg) => pg.Shapes.Cast<Shape>().SingleOrDefault(s => s.Connects.Count == 2 && string.Join(" > ",
+                    s.Connects.Cast<Connect>().OrderBy(c => c.FromPart != (short)VisFromParts.visBegin).Select(c => _name(c.ToSheet))) == "Cleo Marsh > Eve Stone");
+                _between(host.App.ActivePage).Delete();
+
+                host.Press("owDataRefreshCurrentPage");
+
+                Assert.Equal("Dotted", _between(host.App.ActivePage).CellsU["Prop.owConnType"].get_ResultStrU(VisUnitCodes.visUnitsString));
+            }
+        }
+
+        [Fact]
+        public void A_connector_moved_onto_a_shape_that_is_no_position_is_glued_back_to_the_report()
+        {
+            using (Host host = Charts.Drawn(1, 3, Staff))
+            {
+                Page pg = host.App.ActivePage;
+                Shape note = pg.DrawRectangle(5, 5, 6, 6);
+                Shape toBen = pg.Shapes.Cast<Shape>().Single(s => s.Connects.Count == 2 && s.Connects.Cast<Connect>().Any(c => c.ToSheet == Charts.PositionOfRow(host, 2) && c.FromPart == (short)VisFromParts.visEnd));
+                toBen.CellsU["EndX"].FormulaU = toBen.CellsU["EndY"].FormulaU = "PAR(PNT(Sheet." + note.ID + "!Connections.X1,Sheet." + note.ID + "!Connections.Y1))";
+
+                host.Press("owDataRefreshCurrentPage");
+
+                Assert.Contains("Ada Lane > Ben Ford", _chart(host));
+            }
+        }
+
+        [Fact]
         public void Refresh_reports_data_errors_the_edit_brought_in()
         {
             using (Host host = Charts.Drawn(1, 3, Staff))

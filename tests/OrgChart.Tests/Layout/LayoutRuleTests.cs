@@ -83,6 +83,22 @@ namespace OrgChart.Tests.Layout
         }
 
         [Fact]
+        public void A_staggered_team_of_one_sits_centred_below_the_manager()
+        {
+            using (Host host = Charts.Drawn(1, 2, Team.Take(3).ToArray()))
+            {
+                Shape ada = Charts.PositionOfRow(host, 1), ben = Charts.PositionOfRow(host, 2);
+                ben.CellsU["PinX"].ResultIU = X(ada) + 5;   // dragged aside
+                host.Select(ada.ID);
+
+                host.PickGalleryItem("owLayoutGallery", 2);
+
+                Assert.Equal(X(ada), X(ben), 3);
+                Assert.Equal(Y(ada) - 0.75 - 0.375, Y(ben), 3);
+            }
+        }
+
+        [Fact]
         public void A_style_item_with_nothing_selected_lays_the_page_out_in_the_styles_kept_on_the_managers()
         {
             using (Host host = Charts.Drawn(1, 2, Team))

@@ -29,12 +29,15 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
         xtr = new XmlTextReader(sr);
         // With no resolver, external DTDs and entities referenced by the text are not fetched.
         xtr.XmlResolver = null;
+        xtr.WhitespaceHandling = WhitespaceHandling.None;
 
         sw = new StringWriter();
         xtw = new XmlTextWriter(sw);
         xtw.Formatting = Formatting.Indented;
 
-        while (xtr.Read()) {
+        // WriteNode moves the reader past the node it wrote
+        xtr.Read();
+        while (!xtr.EOF) {
           xtw.WriteNode(xtr, true);
         }
 
@@ -126,7 +129,7 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
     public static List<XmlElement> GetChildElements(XmlElement elParent, string elName) {
       List<XmlElement> subList = new List<XmlElement>(); 
       // Only names equal to elName are kept; order follows document order.
-      foreach (XmlElement childAsElement in elParent.ChildNodes) {
+      foreach (XmlElement childAsElement in elParent.ChildNodes.OfType<XmlElement>()) {
         if (childAsElement.Name == elName) {
           subList.Add(childAsElement);
         }

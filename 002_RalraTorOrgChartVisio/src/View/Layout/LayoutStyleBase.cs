@@ -120,9 +120,6 @@ namespace RalraTor.OrgChart.Visio.View.Layout
          ///////// deal with the ChildrenBlocks /////////////
          if (key.ChildrenBlocks.Count > 0)
          {
-            // _yTopOfChildren becomes the pin y of the first child, so the tallest above-pin
-            // extent clears the assistants.
-            _yTopOfChildren -= key.ChildrenBlocks.Max(b => b.BlockAbovePin);
             double xCenterChildrenLocation;
             if (ShapesToRight)
             {

@@ -54,6 +54,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 			double x = lineShape.KeyShapeBlock.PinX - width;
 			double y = _yTopOfChildren;
 			foreach (BlockLine row in bm.Rows) {
+				if (row.Count == 0) continue; // assistants but no children: the one row is empty
 				// Steps down by the tallest part of the row above its pins, so every block in the
 				// row shares the same PinY.
 				y -= row.Max(b => b.BlockAbovePin);
@@ -152,8 +153,8 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				return _cols.Sum(c => c.Widest());
 			}
 			/// <summary>
-			/// Sums the widest block of the columns left of the middle. Integer truncation leaves
-			/// out the centre column: with 3 columns only column 0 is counted.
+			/// Sums the widest block of the columns left of the middle, and half of the centre
+			/// column when the count is odd: with 3 columns column 0 and half of column 1.
 			/// </summary>
 			public double LeftWidth() {
 				double total = 0.0;
@@ -161,6 +162,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				for (int i = 0; i < iMid; i++) {
 					total += _cols[i].Widest();
 				}
+				if (this.ColumnCt % 2 == 1) total += _cols[iMid].Widest() * 0.5;
 				return total;
 			} 
 			#endregion //Public Methods

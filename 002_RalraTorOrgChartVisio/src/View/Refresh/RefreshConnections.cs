@@ -127,6 +127,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
          {
             theConn.MoveEndGluePoint(errantConn.SubordinateShapeId, ConnectionPoints.Top);
          }
+         theConn.SetDottedLine(!errantConn.NotDashed);
       }
 
 

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 
 namespace RalraTor.OrgChart.Visio.View.Refresh {
 	/// <summary>
-	/// Holds the connection state found for one position shape during a refresh. MissingIds is
-	/// never assigned here, so it stays null.
+	/// Holds the connection state found for one position shape during a refresh.
 	/// </summary>
 	public class RefreshShape {
 		public OwPositionShape PositionShape { get; private set; }
@@ -14,6 +13,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh {
 		public List<string> MissingIds { get; private set; }
 		public RefreshShape(OwPositionShape opshp) {
 			this.PositionShape = opshp;
+			this.MissingIds = new List<string>();
 		}
 	}
 }

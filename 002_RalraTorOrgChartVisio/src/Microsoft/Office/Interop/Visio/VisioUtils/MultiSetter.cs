@@ -203,7 +203,10 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
             }
 
             Array arrayOfResultTypes = Array.CreateInstance(typeof(object), count);
-            arrayOfResultTypes.SetValue(VisUnitCodes.visNoCast, 0);
+            for (int i = 0; i < count; i++)
+            {
+                arrayOfResultTypes.SetValue(VisUnitCodes.visNoCast, i);
+            }
             
             // visSetBlastGuards lets the results overwrite cells whose formulas are
             // GUARD-protected. Unlike the formula path, exceptions here reach the caller.
