@@ -135,6 +135,10 @@ namespace RalraTor.OrgChart.Visio.Data
                     if (parentKeyIndex >= 0)
                     {
                         nd.ParentOrgId = rowdata.GetValue(parentKeyIndex).ToString();
+                        if (nd.ParentOrgId.EndsWith(".0"))
+                        {
+                            nd.ParentOrgId = nd.ParentOrgId.Substring(0, nd.ParentOrgId.Length - 2);
+                        }
                     }
                 }
                 else if (mappingType == DataMapping.enumMappingType.WBS)

@@ -15,7 +15,7 @@ namespace RalraTor.OrgChart.Visio.Data
 		{
 			List<XmlElement> lChildren = new List<XmlElement>();
 
-			foreach (XmlElement el2 in elParent.ChildNodes)
+			foreach (XmlElement el2 in elParent.ChildNodes.OfType<XmlElement>())
 			{
 				if (el2.Name == elName)
 				{
@@ -38,7 +38,7 @@ namespace RalraTor.OrgChart.Visio.Data
 			XmlNodeList nlElements = elParent.ChildNodes;
 			List<XmlElement> lstElements = new List<XmlElement>();
 
-			foreach (XmlElement el in nlElements)
+			foreach (XmlElement el in nlElements.OfType<XmlElement>())
 			{
 				if (el.Name == subElementName)
 					lstElements.Add(el);

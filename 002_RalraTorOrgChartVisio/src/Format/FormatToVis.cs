@@ -371,7 +371,7 @@ namespace RalraTor.OrgChart.Visio.Format
       _fontLookup = new Dictionary<string, int>();
       foreach (Microsoft.Office.Interop.Visio.Font font in visDoc.Fonts)
       {
-        _fontLookup.Add(font.Name, font.Index);
+        _fontLookup.Add(font.Name, font.ID); // CharFont takes the font ID
       }
     }
 

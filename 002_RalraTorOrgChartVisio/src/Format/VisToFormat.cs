@@ -42,7 +42,7 @@ namespace RalraTor.OrgChart.Visio.Format
 
       //CharFont -- font name
       var fontID = subshp.GetProperty(PositionSubshape.Properties.CharFont);
-      Microsoft.Office.Interop.Visio.Font visFnt = _visShp.Document.Fonts[(int)fontID];
+      Microsoft.Office.Interop.Visio.Font visFnt = _visShp.Document.Fonts.ItemFromID[(int)fontID]; // the cell holds the font ID, not its place in the list
       tff.CharFontFamily = new FontFamily(visFnt.Name);
 
       // CharStyle -- char attributes

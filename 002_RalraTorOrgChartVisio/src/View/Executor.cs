@@ -89,8 +89,7 @@ namespace RalraTor.OrgChart.Visio.View
 			// This is called on the actual dowork thread.
 			Action workToDo = e.Argument as Action;
 
-			workToDo();
-			
+			// the work itself runs once, on the window's (UI) thread
 			this._sw.Dispatcher.BeginInvoke(new Action(workToDo), null);
 		}
 

@@ -61,7 +61,7 @@ namespace RalraTor.OrgChart.Visio.View
 		public double KeyAndAsstsBlockTop { get { return this.Top + _dy_KeyAndAsstsBlockFromKeyTop; } }
 		public double KeyAndAsstsBlockBottom { get { return this.Bottom + _dy_KeyAndAsstsBlockFromKeyBottom; } }
 		public double BlockLeftOfKeyAndAssts { get { return Left + _dx_KeyAndAsstsBlockFromKeyLeft - BlockLeft; } }
-		public double BlockRightOfKeyAndAssts { get { return BlockRight + _dx_KeyAndAsstsBlockFromKeyRight - Right; } }
+		public double BlockRightOfKeyAndAssts { get { return BlockRight - (Right + _dx_KeyAndAsstsBlockFromKeyRight); } }
 
 		#endregion
 		

@@ -51,7 +51,7 @@ namespace RalraTor.OrgChart.Visio.View
                     foreach (LayoutBlock asst in key.AssistantBlocks)
                     {
                         xToSet = xStart + asst.BlockLeftOfPin;
-                        asst.SetNewPin(xToSet, yBottomToUse);
+                        asst.SetNewPin(xToSet, yBottomToUse - asst.BlockAbovePin); // yBottomToUse is the top of the block
 
                         // set connection points immediately!
                         asst.SetIncomingConnectionLeft();
@@ -66,7 +66,7 @@ namespace RalraTor.OrgChart.Visio.View
                     foreach (LayoutBlock asst in key.AssistantBlocks)
                     {
                         xToSet = xStart - asst.BlockRightOfPin;
-                        asst.SetNewPin(xToSet, yBottomToUse);
+                        asst.SetNewPin(xToSet, yBottomToUse - asst.BlockAbovePin); // yBottomToUse is the top of the block
 
                         // set connection points immediately!
                         asst.SetIncomingConnectionRight();

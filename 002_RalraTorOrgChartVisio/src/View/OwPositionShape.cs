@@ -282,7 +282,7 @@ namespace RalraTor.OrgChart.Visio.View
                 string shapeDataType = _visShp[ShapeDataCellNames.SortBy + ".Type"].Formula;
                 if (shapeDataType == ((short)VisCellVals.visPropTypeNumber).ToString())
                 {
-                    return double.Parse(returnVal);
+                    return _visShp[ShapeDataCellNames.SortBy].ResultIU; // the number itself, not its text: an empty one is 0
                 }
                 return returnVal;
             }
@@ -653,11 +653,15 @@ namespace RalraTor.OrgChart.Visio.View
         public void SetSize(double width, double height, Microsoft.Office.Interop.Visio.VisioUtils.MultiSetter ms)
         {
             ms.AddResult((short)_visShp.ID, Cells_SRC.Width, width);
-            if (ShapeExtensions.CellExistsAnywhereU(this._visShp, "User.owNoWrapWidth"))
+            if (ShapeExtensions.CellExistsAnywhereU(this._visShp, "User.owMinHeight"))
             {
                 string inString = SystemExtensions.ToStringInvariant(height);
                 string formula = "SETATREFEVAL(MAX(SETATREFEXPR(" + inString + "),User.owMinHeight))";
                 ms.AddFormula((short)_visShp.ID, Cells_SRC.Height, formula);
+            }
+            else
+            {
+                ms.AddResult((short)_visShp.ID, Cells_SRC.Height, height);
             }
         }
 

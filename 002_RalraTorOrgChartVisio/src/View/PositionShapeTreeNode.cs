@@ -195,9 +195,10 @@ namespace RalraTor.OrgChart.Visio.View
         private void _getTree(OwPositionShape opShpTop, bool includeAssistants, int levelsToSelect)
         {
             Queue<PositionShapeTreeNode> nodesToCheck = new Queue<PositionShapeTreeNode>();
-            // IDs of shapes already placed in the tree. A shape reached by a second connector from
-            // any node is added only once, so the walk ends even when connectors form a loop.
-            List<int> nodesAlreadySelected = new List<int>();
+            // IDs of shapes already placed in the tree, the root first. A shape reached by a second
+            // connector from any node is added only once, so the walk ends even when connectors
+            // form a loop.
+            List<int> nodesAlreadySelected = new List<int> { opShpTop.Shape.ID };
 
             // The root is expanded only if its level 1 is below the limit. For example, a limit of
             // 1 leaves it childless, and a limit of 3 adds two levels under it.

@@ -78,7 +78,7 @@ namespace RalraTor.OrgChart.Visio.View
             DateTime dtNow = System.DateTime.Now;
             RefreshReport refReport = new RefreshReport(_visDoc);
 
-            string _reportString = string.Format(Resource.Dialog_RefreshReport_Header, dtNow.ToString("yyyy.MM.dd"), dtNow.ToString("hh:mm:ss")) + "\n";
+            string _reportString = string.Format(Resource.Dialog_RefreshReport_Header, dtNow.ToString("yyyy.MM.dd"), dtNow.ToString("HH:mm:ss")) + "\n";
 
             foreach (RefreshPage rpage in _refpgs)
             {

@@ -48,6 +48,7 @@ namespace RalraTor.OrgChart.Visio.View
             _adds = new List<AddItem>();
             _deletes = new Dictionary<int, OwPositionShape>();
             _relinks = new List<RelinkShape>();
+            _duplicateIds = new List<string>();
         }
 
 
@@ -243,6 +244,7 @@ namespace RalraTor.OrgChart.Visio.View
                     if (shape == null)
                     {
                         shape = _findTopLevelReplacement(pshp);
+                        if (shape != null) _relinks.Add(shape);
                     }
                     if (shape != null)
                     {
@@ -527,6 +529,7 @@ namespace RalraTor.OrgChart.Visio.View
                         _duplicateIds.Add(id);
                     }
                 }
+                allIds.Add(id);
             }
         }
 

@@ -262,6 +262,10 @@ namespace Microsoft.Office.Interop.Visio
             }
         }
 
+        public Font get_ItemFromID(int nID) => this[nID];
+
+        public IndexedProperty<int, Font> ItemFromID => new IndexedProperty<int, Font>(get_ItemFromID);
+
         public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
     }
 

@@ -68,6 +68,16 @@ namespace OrgChart.Tests.Data
         }
 
         [Fact]
+        public void Ids_written_with_a_trailing_point_nought_still_match_the_ReportsTo_written_the_same_way()
+        {
+            DataTree tree = _tree(DataMapping.enumMappingType.ID, "ID,Name,ReportsTo", "1.0,Ada,", "2.0,Ben,1.0", "X,Xia,2.0", "Z,Zed,X");   // text columns
+
+            Assert.Equal("Ada", _parentOf(tree, "Ben"));
+            Assert.Equal("Ben", _parentOf(tree, "Xia"));
+            Assert.Empty(tree.OrphanNodes);
+        }
+
+        [Fact]
         public void When_the_ReportsTo_column_is_gone_from_the_data_everyone_is_a_top()
         {
             DataTree tree = _tree(DataMapping.enumMappingType.ID, "ID,Name,Boss", "1,Ada,", "2,Ben,1");

@@ -83,6 +83,19 @@ namespace OrgChart.Tests.Layout
         }
 
         [Fact]
+        public void Reports_sorted_by_a_number_column_run_left_to_right_an_empty_one_first()
+        {
+            string[] lines = { "ID,Name,ReportsTo,Title,Dotted,Rank", "1,Ada,,x,,1", "2,Ben,1,x,,3", "3,Cleo,1,x,,", "4,Dan,1,x,,2.5" };
+            using (Host host = Charts.Mapped(lines))
+            {
+                host.ConfigureData("SortByField=Rank");
+                host.PickInDataTreeForm(1, 2, "");
+
+                Assert.Equal(new[] { 3, 4, 2 }, new[] { 2, 3, 4 }.OrderBy(r => X(Charts.PositionOfRow(host, r))));
+            }
+        }
+
+        [Fact]
         public void A_staggered_team_of_one_sits_centred_below_the_manager()
         {
             using (Host host = Charts.Drawn(1, 2, Team.Take(3).ToArray()))

@@ -162,7 +162,7 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
 
       List<XmlElement> matches = new List<XmlElement>();
 
-      foreach (XmlElement el in subNodes) {
+      foreach (XmlElement el in subNodes.OfType<XmlElement>()) {
         if (el.Name == subElementName) {
           matches.Add(el);
         }

@@ -53,7 +53,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
                     foreach (LayoutBlock block in key.AssistantBlocks)
                     {
                         xPin = x + block.BlockLeftOfPin;
-                        block.SetNewPin(xPin, y);
+                        block.SetNewPin(xPin, y - block.BlockAbovePin); // y is the top of the block
                         block.SetIncomingConnectionLeft();
                         block.SetOutgoingConnectionPointBottom();
                         y = block.BlockBottom;
@@ -65,7 +65,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
                     foreach (LayoutBlock block in key.AssistantBlocks)
                     {
                         xPin = x - block.BlockRightOfPin;
-                        block.SetNewPin(xPin, y);
+                        block.SetNewPin(xPin, y - block.BlockAbovePin); // y is the top of the block
                         block.SetIncomingConnectionRight();
                         block.SetOutgoingConnectionPointBottom();
                         y = block.BlockBottom;

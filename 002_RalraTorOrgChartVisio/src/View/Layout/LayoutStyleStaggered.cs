@@ -64,7 +64,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
                upperRank.Max(b => b.KeyAndAsstsBlockAbovePin);
             yLower = yUpper - settings.ShapeSpaceY -
                upperRank.Max(b => b.KeyAndAsstsBlockBelowPin) -
-               lowerRank.Max(b => b.KeyAndAsstsBlockAbovePin);
+               lowerRank.Select(b => b.KeyAndAsstsBlockAbovePin).DefaultIfEmpty().Max(); // one child: no lower rank
             double xUpper = 0, xLower = 0, minX;
             double maxRight = double.MinValue;
             double betweenHSpace = settings.ShapeSpaceX * 0.5;
@@ -165,8 +165,8 @@ namespace RalraTor.OrgChart.Visio.View.Layout
             }
 
             // Grandchildren of each child are moved down so their top is one vertical gap below
-            // the lowest lower-rank block. This keeps them clear of both ranks.
-            double yValCur = lowerRank.Min(b => b.KeyAndAsstsBlockBottom) -
+            // the lowest lower-rank block (upper-rank, for a lone child). This keeps them clear of both ranks.
+            double yValCur = (lowerRank.Count > 0 ? lowerRank : upperRank).Min(b => b.KeyAndAsstsBlockBottom) -
                settings.ShapeSpaceY;
 
             // Each grandchild layout is written to the page here, before the key's own update

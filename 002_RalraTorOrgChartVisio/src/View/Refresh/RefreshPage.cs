@@ -42,6 +42,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
             _adds = new List<AddItem>();
             _deletes = new Dictionary<int, OwPositionShape>();
             _relinks = new List<RelinkShape>();
+            _duplicateIds = new List<String>();
         }
 
         /// <summary>
@@ -210,6 +211,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
                     if (rls == null)
                     {
                         rls = _findTopLevelReplacement(pshp);
+                        if (rls != null) _relinks.Add(rls);
                     }
                     if (rls != null)
                     {
@@ -509,6 +511,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
                         _duplicateIds.Add(idTemp);
                     }
                 }
+                idsSeen.Add(idTemp);
             }
         }
 
