@@ -213,7 +213,7 @@ namespace RalraTor.OrgChart.Visio.Data
         {
             foreach (DataTreeNode nd in _nodes)
             {
-                List<DataTreeNode> q = _nodes.Where(n => n.OrgId == nd.ParentOrgId).ToList<DataTreeNode>();
+                List<DataTreeNode> q = _nodes.Where(n => n.OrgId.EqualsCurrentCultureIgnoreCase(nd.ParentOrgId)).ToList<DataTreeNode>();
 
                 switch (q.Count)
                 {
@@ -235,7 +235,7 @@ namespace RalraTor.OrgChart.Visio.Data
                         }
                         break;
 
-                    case 1:
+                    default: // one parent, or the first of rows sharing its ID (the others are duplicates)
                         DataTreeNode ndtemp = q.First();
                         ndtemp.Children.Add(nd);
                         nd.ParentNode = ndtemp;

@@ -129,17 +129,17 @@ namespace RalraTor.OrgChart.Visio.Format
         public bool Equals(TextFieldFormat other)
         {
             if (BoxPadding != other.BoxPadding) { return false; }
-            if (CharFontFamily != other.CharFontFamily) { return false; }
+            if (!Equals(CharFontFamily, other.CharFontFamily)) { return false; }
             if (CharFontStyle != other.CharFontStyle) { return false; }
             if (CharFontWeight != other.CharFontWeight) { return false; }
             if (CharPointSize != other.CharPointSize) { return false; }
-            if (FillColor != other.FillColor) { return false; }
+            if (FillColor.ToString() != other.FillColor.ToString()) { return false; } // by colour, not by brush object
             if (IsMapped != other.IsMapped) { return false; }
             if (Label != other.Label) { return false; }
             if (ParagraphAlignment != other.ParagraphAlignment) { return false; }
             if (RowName != other.RowName) { return false; }
             if (ShowLabel != other.ShowLabel) { return false; }
-            if (TextColor != other.TextColor) { return false; }
+            if (TextColor.ToString() != other.TextColor.ToString()) { return false; }
             return true;
         }
         public TextFieldFormat GetCopy()

@@ -115,7 +115,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
         case "owMainTab":
           double visioVer = 14;
           if (_owApp != null) {
-            if (double.TryParse(_owApp.VisApp.Version, out visioVer)) {
+            if (double.TryParse(_owApp.VisApp.Version, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out visioVer)) {
               if (visioVer >= 15.0) {
                 return Resource.GetText_owMainTab_Visio2013;
               }

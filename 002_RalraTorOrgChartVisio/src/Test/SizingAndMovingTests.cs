@@ -44,6 +44,7 @@ namespace RalraTor.OrgChart.Visio.Test {
 				Shape shp = opshp.Shape;
 				shp.BoundingBox(flgs, out left, out bottom, out right, out top);
 				OwPositionShapeWithSize r = new OwPositionShapeWithSize {
+					OpShape = opshp,
 					Width = right - left,
 					Height = top - bottom,
 					CenterX = (left + right) * 0.5,

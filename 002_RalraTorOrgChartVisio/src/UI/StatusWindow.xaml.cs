@@ -101,6 +101,7 @@ namespace RalraTor.OrgChart.Visio.UI
         } 
         private void _runWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) 
         { 
+            if (e.Error != null) RalraTor.OrgChart.Tools.Tools.HandleError(RalraTor.OrgChart.Tools.Tools.enumErrorLevel.Critical, "Visio.UI.StatusWindow._doWork", e.Error);
             this.Dispatcher.BeginInvoke((System.Action) delegate
                                 {
                                     this.Close();

@@ -307,23 +307,23 @@ namespace RalraTor.OrgChart.Visio.View
 
                     block.SetNewPin(x, yTop);
 
-                    _setConnectionPoints(block, colIx);
+                    _setConnectionPoints(block, colIx, matrix.ColumnCt);
 
                     colIx++;
 
                     x += (col.WidestBlock().BlockRightOfPin + settings.ShapeSpaceX);
                 }
                 // when we're all done with the sub-row we need to advance to the next row start
-                // whichever shape is tallest determins the y of the topmost point of the next sub-row
-                yTop -= (row.Tallest() + settings.ShapeSpaceY);
+                // the lowest bottom below the pins determines the y of the topmost point of the next sub-row
+                yTop -= (row.Max(b => b.BlockBelowPin) + settings.ShapeSpaceY);
             }
 
             key.ReallyUpdatePositionsOnPageNstuff();
         }
 
-        private void _setConnectionPoints(LayoutBlock b, short colIndex)
+        private void _setConnectionPoints(LayoutBlock b, short colIndex, int columnsLaidOut)
         {
-            if (this.ColumnCt == 2)
+            if (columnsLaidOut == 2) // the columns actually used: a lone child is entered from the top
             {
                 if (colIndex == 0)
                 {

@@ -49,6 +49,12 @@ namespace RalraTor.OrgChart.Visio.View {
         public void Delete() {
             if (_beforeDocClosedEvent != null) _beforeDocClosedEvent.Delete();
             _beforeDocClosedEvent = null;
+            if (_dataRecordsetAddedEvent != null) _dataRecordsetAddedEvent.Delete();
+            _dataRecordsetAddedEvent = null;
+            if (_beforeRecordsetDeleteEvent != null) _beforeRecordsetDeleteEvent.Delete();
+            _beforeRecordsetDeleteEvent = null;
+            if (_dataRecordsetChanged != null) _dataRecordsetChanged.Delete();
+            _dataRecordsetChanged = null;
         }
 
         private void _setupDataRecordsetEvents(object leaving = null) {

@@ -1070,7 +1070,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         private void _reselectShapes(IEnumerable<OwPositionShape> opShps)
         {
-            List<int> shapeIdsToSelect = opShps.Where(item => item.Shape.Stat != (int)VisStatCodes.visStatDeleted).Select(item => item.Shape.ID).ToList();
+            List<int> shapeIdsToSelect = opShps.Where(item => (item.Shape.Stat & (int)VisStatCodes.visStatDeleted) == 0).Select(item => item.Shape.ID).ToList();
             _visDoc.Application.SelectShapesInActiveWindow(shapeIdsToSelect);
         }
 

@@ -312,7 +312,7 @@ namespace RalraTor.OrgChart.Visio.View
                             }
 
                             cd.AddFromToIdsAndRelationship(shapeId, targetShapeId, isAsst ? OwConnectorShape.RelationshipTypes.Assistant : OwConnectorShape.RelationshipTypes.DirectReport); // add pairing info
-                            if (!updatedShapes.Contains(parentId))
+                            if (!updatedShapes.Contains(shapeId))
                                 updatedShapes.Add(shapeId);
                             
                         }

@@ -114,6 +114,7 @@ namespace RalraTor.OrgChart.Visio.View {
                 visShp[cellname + ".Label"].FormulaForceU = "";
                 visShp[cellname].FormulaForceU = "";
                 visShp[cellname + ".Invisible"].ResultIU = 1;
+                visShp[cellname + ".Type"].ResultIU = 0; // 0 is text
                 return;
             }
 
@@ -137,6 +138,8 @@ namespace RalraTor.OrgChart.Visio.View {
                 (typ == typeof(int)) ||
                 (typ == typeof(float))) {
                 visShp[cellname + ".Type"].ResultIU = 2; // 2 is numeric
+            } else {
+                visShp[cellname + ".Type"].ResultIU = 0; // a remapped field may have been numeric
             }
         }
     }

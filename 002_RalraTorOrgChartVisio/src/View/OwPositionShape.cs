@@ -540,7 +540,7 @@ namespace RalraTor.OrgChart.Visio.View
                 //we have an image. Is the image in the master object newer than the one on the page?
                 bool imageIsNew = true;
                 FileInfo fi = new FileInfo(imagePath);
-                string newDate = fi.LastWriteTime.ToString("yyyy.MM.dd hh.mm.ss");
+                string newDate = fi.LastWriteTime.ToString("yyyy.MM.dd HH.mm.ss");
                 if (imageShape != null)
                 {
                     if (fi.FullName.ToLower() == imageShape.Data1.ToLower())

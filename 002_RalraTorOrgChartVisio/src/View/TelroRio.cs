@@ -413,6 +413,7 @@ namespace RalraTor.OrgChart.Visio.View
 	
 				else if (cId == "RalraTor.OrgChart.Visio.Commands.ResetConnectors")
 				{
+					if (this.GetActiveOwDoc == null) return; // the active drawing is no org chart
 					foreach(Shape connector in this.GetActiveOwDoc.ConnectorsToReset)
 					{
 						try {

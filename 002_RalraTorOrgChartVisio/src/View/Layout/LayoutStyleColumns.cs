@@ -70,9 +70,9 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 					iCol++;
 					xx += col.WidestBlock().BlockRightOfPin + settings.ShapeSpaceX;
 				}
-				// Moves below the tallest block in the row plus the vertical gap before starting
-				// the next row.
-				y -= row.Tallest() + settings.ShapeSpaceY;
+				// Moves from the pins below the lowest block bottom in the row plus the vertical gap
+				// before starting the next row.
+				y -= row.Max(b => b.BlockBelowPin) + settings.ShapeSpaceY;
 			}
 			lineShape.ReallyUpdatePositionsOnPageNstuff();
 		}
