@@ -20,9 +20,9 @@ namespace RalraTor.OrgChart.CustomControls
         }
 
         /// <summary>
-        /// Indentifies PhotoDisplay dependency property
+        /// Identifies PhotoDisplay dependency property
         /// </summary>
-        public static readonly DependencyProperty OrgPhotoDisplayProperty =
+        public static readonly DependencyProperty PhotoDisplayProperty =
             DependencyProperty.Register(
                 "PhotoDisplay",
                 typeof(OrgPhotoDisplayOptions),
@@ -31,15 +31,15 @@ namespace RalraTor.OrgChart.CustomControls
                     OrgPhotoDisplayOptions.None,
                     FrameworkPropertyMetadataOptions.None,
                     new PropertyChangedCallback(OnPhotoDisplayChanged)),
-                    new ValidateValueCallback(IsValidAlignment));
+                    new ValidateValueCallback(IsValidPhotoDisplay));
 
         /// <summary>
         /// Gets or sets PhotoDisplay dependency property
         /// </summary>
         public OrgPhotoDisplayOptions PhotoDisplay
         {
-            get { return (OrgPhotoDisplayOptions)GetValue(OrgPhotoDisplayProperty); }
-            set { SetValue(OrgPhotoDisplayProperty, value); }
+            get { return (OrgPhotoDisplayOptions)GetValue(PhotoDisplayProperty); }
+            set { SetValue(PhotoDisplayProperty, value); }
         }
 
         /// <summary>
@@ -55,11 +55,11 @@ namespace RalraTor.OrgChart.CustomControls
         }
 
         /// <summary>
-        /// Determines whether alignment value is valid
+        /// Determines whether photo display value is valid
         /// </summary>
-        /// <param name="value">Value of alignment property</param>
+        /// <param name="value">Value of photo display property</param>
         /// <returns>True/false</returns>
-        public static bool IsValidAlignment(object value)
+        public static bool IsValidPhotoDisplay(object value)
         {
             return true;
         }
@@ -80,7 +80,7 @@ namespace RalraTor.OrgChart.CustomControls
         /// <param name="e">Button click event arguments</param>
         private void PhotoLeft_Click(object sender, RoutedEventArgs e)
         {
-            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.Left);
+            this.SetValue(PhotoDisplayProperty, OrgPhotoDisplayOptions.Left);
             _updateButtons();
         }
 
@@ -91,7 +91,7 @@ namespace RalraTor.OrgChart.CustomControls
         /// <param name="e">Button click event arguments</param>
         private void PhotoNone_Click(object sender, RoutedEventArgs e)
         {
-            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.None);
+            this.SetValue(PhotoDisplayProperty, OrgPhotoDisplayOptions.None);
             _updateButtons();
         }
 
@@ -102,7 +102,7 @@ namespace RalraTor.OrgChart.CustomControls
         /// <param name="e">Button click event arguments</param>
         private void PhotoRight_Click(object sender, RoutedEventArgs e)
         {
-            this.SetValue(OrgPhotoDisplayProperty, OrgPhotoDisplayOptions.Right);
+            this.SetValue(PhotoDisplayProperty, OrgPhotoDisplayOptions.Right);
             _updateButtons();
         }
 

@@ -37,9 +37,9 @@ namespace RalraTor.OrgChart.CustomControls
         /// </summary>
         public RgbColor(byte r,byte g,byte b)
         {
-            _r = ((double)(r) / 255.0);
-            _g = ((double)(g) / 255.0);
-            _b = ((double)(b) / 255.0);
+            _r = r / 255.0;
+            _g = g / 255.0;
+            _b = b / 255.0;
         }
 
         public override string ToString()

@@ -13,14 +13,14 @@ namespace RalraTor.OrgChart.CustomControls
         public void Test1()
         {
             // sample Orgplus colors
-            RgbColor rgbRed = new RgbColor((byte)255,(byte)0,(byte)0);
-            HslColor hslRed = rgbRed.ToVisHsl();;
+            RgbColor rgbRed = new RgbColor(255,0,0);
+            HslColor hslRed = rgbRed.ToVisHsl();
 
-            RgbColor rgbGreyLight = new RgbColor((byte)0x78,(byte)0x78,(byte)0x78);
-            HslColor hslGrey = rgbGreyLight.ToVisHsl();;
+            RgbColor rgbGreyLight = new RgbColor(0x78,0x78,0x78);
+            HslColor hslGrey = rgbGreyLight.ToVisHsl();
 
             RgbColor rgbBlueDark = new RgbColor(0x1F,0x47,0x7D);
-            HslColor hslBlueDark = rgbBlueDark.ToVisHsl();; 
+            HslColor hslBlueDark = rgbBlueDark.ToVisHsl(); 
 
             RgbColor rgbWhite = new RgbColor(0xFF,0xFF,0xFF);
             HslColor hslWhite = rgbWhite.ToVisHsl();

@@ -21,7 +21,6 @@ namespace RalraTor.OrgChart.CustomControls
             {
             }
 
-            List<FontFamily> systermfonts2 = Fonts.SortedSystemFontList;
                                                             
        
             

@@ -65,9 +65,6 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
                     this.SetValue(NewColorProperty, _currentSelectedBox.FillColor);
                     templatebox.ShowOutline = true;
                 }
-                else
-                {
-                }
             }
         }
 

@@ -96,7 +96,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
         }
 
 
-        private bool _isContexMenuOpened = false;
+        private bool _isContextMenuOpened = false;
         private ColorPickerIcon _displayIcon = ColorPickerIcon.GenericRectangle;
 
         public DropdownColorPickerButton()
@@ -111,24 +111,23 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 
             DropdownBtn.ContextMenu.Closed += ContextMenu_Closed;
             DropdownBtn.ContextMenu.Opened += ContextMenu_Opened;
-            DropdownBtn.PreviewMouseLeftButtonDown += DropdownBtn_PreviewMouseLeftButtonUp;                 
+            DropdownBtn.PreviewMouseLeftButtonDown += DropdownBtn_PreviewMouseLeftButtonDown;                 
         }      
 
         /* mostly toggles that happen when the ContextMenu_Closed or _Opened messages hit */
         
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
-            _isContexMenuOpened = true;
+            _isContextMenuOpened = true;
             ThisColorDropdown.OldColorBox.Fill = CurrentColor;
             ThisColorDropdown.NewColor = CurrentColor;
         }
 
         private void ContextMenu_Closed(object sender, RoutedEventArgs e)
         {
-            Brush newBrush = ThisColorDropdown.NewColor;
-            SetValue(CurrentColorProperty, newBrush);
+            SetValue(CurrentColorProperty, ThisColorDropdown.NewColor);
         
-             _isContexMenuOpened = false;
+             _isContextMenuOpened = false;
         }
 
         /// <summary>
@@ -136,9 +135,9 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DropdownBtn_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void DropdownBtn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (!_isContexMenuOpened)
+            if (!_isContextMenuOpened)
             {
                 if ((DropdownBtn.ContextMenu != null) &&
                      (!DropdownBtn.ContextMenu.IsOpen))

@@ -77,8 +77,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
         {
             System.Windows.Media.Color thiscolor = System.Windows.Media.Color.FromArgb(255, viscolor.RedByte,
                                                         viscolor.GreenByte, viscolor.BlueByte);
-            System.Windows.Media.SolidColorBrush brush1 = new System.Windows.Media.SolidColorBrush(thiscolor);
-            return brush1;
+            return new System.Windows.Media.SolidColorBrush(thiscolor);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
                    d = 2.0;
                 }
 
-                return (double)d;
+                return d;
             }
             return (0.0);
         }

@@ -30,7 +30,7 @@ namespace RalraTor.OrgChart.CustomControls.Converters
             OrgPhotoDisplayControl.OrgPhotoDisplayOptions b = OrgPhotoDisplayControl.OrgPhotoDisplayOptions.None;
             if ((bool)value == true)
             {
-                if (Converters.ConverterStatics.PhotoPosition == OrgPhotoDisplayControl.OrgPhotoDisplayOptions.Right)
+                if (ConverterStatics.PhotoPosition == OrgPhotoDisplayControl.OrgPhotoDisplayOptions.Right)
                     b = OrgPhotoDisplayControl.OrgPhotoDisplayOptions.Left;
                 else
                     b = OrgPhotoDisplayControl.OrgPhotoDisplayOptions.Right;

@@ -16,7 +16,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 		/// The callback runs only on change, so the Square default relies on the markup already
 		/// showing a square with the cross hidden.
 		/// </summary>
-		public static readonly DependencyProperty BoxStyleProperty = DependencyProperty.Register("BoxStyle", typeof(ColorBoxControl.BoxStyles), typeof(ColorBoxControl), new FrameworkPropertyMetadata(ColorBoxControl.BoxStyles.Square, new PropertyChangedCallback(ColorBoxControl.OnBoxStyleChanged)));
+		public static readonly DependencyProperty BoxStyleProperty = DependencyProperty.Register("BoxStyle", typeof(BoxStyles), typeof(ColorBoxControl), new FrameworkPropertyMetadata(BoxStyles.Square, new PropertyChangedCallback(OnBoxStyleChanged)));
 		/// <summary>
 		/// The Shape path's Fill binds to this by element name.
 		/// </summary>
@@ -28,15 +28,15 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 			Hexagon,
 			Transparent
 		}
-		public ColorBoxControl.BoxStyles BoxStyle
+		public BoxStyles BoxStyle
 		{
 			get
 			{
-				return (ColorBoxControl.BoxStyles)base.GetValue(ColorBoxControl.BoxStyleProperty);
+				return (BoxStyles)GetValue(BoxStyleProperty);
 			}
 			set
 			{
-				base.SetValue(ColorBoxControl.BoxStyleProperty, value);
+				SetValue(BoxStyleProperty, value);
 			}
 		}
 		private static void OnBoxStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -47,13 +47,13 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 			// missing.
 			switch (colorBoxControl.BoxStyle)
 			{
-			case ColorBoxControl.BoxStyles.Square:
+			case BoxStyles.Square:
 				data = (Geometry)colorBoxControl.FindResource("SquareShape");
 				break;
-			case ColorBoxControl.BoxStyles.Hexagon:
+			case BoxStyles.Hexagon:
 				data = (Geometry)colorBoxControl.FindResource("HexagonPointUpShape");
 				break;
-			case ColorBoxControl.BoxStyles.Transparent:
+			case BoxStyles.Transparent:
 				data = (Geometry)colorBoxControl.FindResource("SquareShape");
 				break;
 			default:
@@ -66,7 +66,7 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 			colorBoxControl.HighlightWhite.Data = data;
 			// In Grid order the white square and cross sit above the fill, so FillColor is
 			// covered.
-			if (colorBoxControl.BoxStyle == ColorBoxControl.BoxStyles.Transparent)
+			if (colorBoxControl.BoxStyle == BoxStyles.Transparent)
 			{
 				colorBoxControl.TransX.Visibility = Visibility.Visible;
 				colorBoxControl.TransSquare.Visibility = Visibility.Visible;
@@ -80,27 +80,27 @@ namespace RalraTor.OrgChart.CustomControls.ColorPicker
 		{
 			get
 			{
-				return (Brush)base.GetValue(ColorBoxControl.FillColorProperty);
+				return (Brush)GetValue(FillColorProperty);
 			}
 			set
 			{
-				base.SetValue(ColorBoxControl.FillColorProperty, value);
+				SetValue(FillColorProperty, value);
 			}
 		}
 		public bool ShowOutline
 		{
 			get
 			{
-				return (bool)base.GetValue(ColorBoxControl.ShowOutlineProperty);
+				return (bool)GetValue(ShowOutlineProperty);
 			}
 			set
 			{
-				base.SetValue(ColorBoxControl.ShowOutlineProperty, value);
+				SetValue(ShowOutlineProperty, value);
 			}
 		}
 		public ColorBoxControl()
 		{
-			this.InitializeComponent();
+			InitializeComponent();
 		}
 	}
 }
