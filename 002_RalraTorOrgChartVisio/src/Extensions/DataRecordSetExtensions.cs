@@ -15,14 +15,14 @@ namespace RalraTor.OrgChart.Visio.Extensions
         /// <param name="empId">wbs id of the employee the returned records report to</param>
         /// <param name="colnameID">The name of the id column</param>
         /// <returns>An integer array of the IDs of the immediate reports of this record</returns>
-        public static int[] ParentRecords_WBS(this DataRecordset recset, string empId, string colnameID)
+        public static int[] ChildRecords_WBS(this DataRecordset recset, string empId, string colnameID)
         {
-            string tmpStr = empId;
+            string wbsId = empId;
             if (empId.EndsWith(".0"))
             {
-                tmpStr = empId.Substring(0, empId.Length - 2);
+                wbsId = empId.Substring(0, empId.Length - 2);
             }
-            string sqlFilter = "[" + colnameID + "] LIKE '" + tmpStr.Replace(@"'", @"''") + ".*'";
+            string sqlFilter = "[" + colnameID + "] LIKE '" + wbsId.Replace(@"'", @"''") + ".*'";
             Array idsUnsorted = recset.GetDataRowIDs(sqlFilter);
             int[] idsArray = (int[])idsUnsorted;
             //find the index of the id column
@@ -34,7 +34,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                     break;
                 }
             }
-            int tmpInt = tmpStr.Length + 1;
+            int prefixLength = wbsId.Length + 1;
             //now we find those that match the criteria
             List<int> result = new List<int>();
             for (int i = 0; i < idsArray.Length; i++)
@@ -43,7 +43,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                 int rowid = idsArray[i];
                 Array data = recset.GetRowData(rowid);
                 string id = data.GetValue(colInt).ToString();
-                string remainder = id.Substring(tmpInt, id.Length - tmpInt);
+                string remainder = id.Substring(prefixLength, id.Length - prefixLength);
                 if ((remainder) != "0" && remainder.IndexOf('.') < 0)
                 {
                     result.Add(rowid);

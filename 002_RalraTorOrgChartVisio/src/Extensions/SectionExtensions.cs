@@ -12,7 +12,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
         public static IEnumerable<ShapeData_SRC_Cell> SortByLabel(this IEnumerable<ShapeData_SRC_Cell> sdrows) =>
          sdrows.OrderBy(s => s.Label).ThenBy(s => s.RowName);
 
-        public static IEnumerable<ShapeData_SRC_Cell> SortByRowname(this IEnumerable<ShapeData_SRC_Cell> cells) =>
+        public static IEnumerable<ShapeData_SRC_Cell> SortByRowName(this IEnumerable<ShapeData_SRC_Cell> cells) =>
             cells.OrderBy(c => c.RowName);
     }
 }

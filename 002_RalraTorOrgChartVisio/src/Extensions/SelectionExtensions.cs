@@ -15,7 +15,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
             return visPage.CreateSelection(VisSelectionTypes.visSelTypeEmpty, VisSelectMode.visSelModeSkipSuper);
         }
 
-        public static Selection CreatSelection(this Page visPage, System.Array shapeIds)
+        public static Selection CreateSelection(this Page visPage, System.Array shapeIds)
         {
             Selection sel = visPage.CreateEmptySelection();
             foreach (object id in shapeIds)

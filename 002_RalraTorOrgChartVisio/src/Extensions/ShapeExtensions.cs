@@ -78,7 +78,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                 cll.ResultIU = value;
         }
 
-        public static Shape GetSubhapeByNameSafe(this Shape visShp, string subshapeName)
+        public static Shape GetSubshapeByNameSafe(this Shape visShp, string subshapeName)
         {
             foreach (Shape sub in visShp.Shapes)
             {
@@ -98,7 +98,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
             return visShp.get_CellsSRC(src).ResultString();
         }
 
-        public static string get_ShapeDataBylabel_ResultStr(this Shape visShp, string label)
+        public static string get_ShapeDataByLabel_ResultStr(this Shape visShp, string label)
         {
             Cell cll = ShapeDataValueCellByLabel(visShp, label);
             return cll == null ? null : cll.ResultString();
@@ -116,7 +116,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
         }
 
         // Takes the row name without "User."; the row is added when missing.
-        public static Cell getOrAddUserRow(this Shape visShp, string rowName)
+        public static Cell GetOrAddUserRow(this Shape visShp, string rowName)
         {
             if (!get_UserRowExists(visShp, rowName))
                 visShp.AddNamedRow(Cells_SRC.Sec_User, rowName, Cells_SRC.RowTag_Default);

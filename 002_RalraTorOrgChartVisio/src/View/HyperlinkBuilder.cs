@@ -23,7 +23,7 @@ namespace RalraTor.OrgChart.Visio.View
         private const short Sec_Hlink = (short)Visio.VisSectionIndices.visSectionHyperlink;
         /// <summary>
         /// Full cell name used to test for and delete the marker; the row name on the next line is
-        /// the same without the "User." prefix, which is the form getOrAddUserRow takes.
+        /// the same without the "User." prefix, which is the form GetOrAddUserRow takes.
         /// </summary>
         private const string IsReturnLinkCellname = "User.owLinkIsReturn";
         private const string IsReturnLinkRowname = "owLinkIsReturn";
@@ -115,7 +115,7 @@ namespace RalraTor.OrgChart.Visio.View
             // link loses it, so IsReturnLink keeps matching the shape's current role.
             if (isReturnLink)
             {
-                var cell = shp.getOrAddUserRow(HyperlinkBuilder.IsReturnLinkRowname);
+                var cell = shp.GetOrAddUserRow(HyperlinkBuilder.IsReturnLinkRowname);
             }
             else _deleteReturnLinkUserRow(shp);
         }

@@ -224,7 +224,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
 
             // bring them to front otherwise connectors would be placed on top of position shapes.
-           Selection visSel = visPg.CreatSelection(shapeIDs);
+           Selection visSel = visPg.CreateSelection(shapeIDs);
            visSel.BringToFront();
 
            // set extra data
@@ -291,7 +291,7 @@ namespace RalraTor.OrgChart.Visio.View
                     // determine matching records 
                     int[] mr;
                     if (dm.MappingType == DataMapping.enumMappingType.WBS)
-                        mr = vdr.ParentRecords_WBS(reportsToId, dm.IdField.Name);
+                        mr = vdr.ChildRecords_WBS(reportsToId, dm.IdField.Name);
                     else
                         mr = vdr.MatchingRecords(reportsToId, dm.ReportsToField.Name);
                     foreach(int parentId in mr)

@@ -505,7 +505,7 @@ namespace RalraTor.OrgChart.Visio.View
             Tools.Tools.TraceMessage(Tools.Tools.enumTraceLevel.Detailed, "Visio.View.OwPositionShape._loadPhoto");
             try
             {
-                Microsoft.Office.Interop.Visio.Shape imageShape = ShapeExtensions.GetSubhapeByNameSafe(_visShp, SubshapeNames.Image);
+                Microsoft.Office.Interop.Visio.Shape imageShape = ShapeExtensions.GetSubshapeByNameSafe(_visShp, SubshapeNames.Image);
                 bool hasImage = false;
                 string imagePath = string.Empty;
                 if (System.IO.File.Exists(filepath))
@@ -629,7 +629,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         private void _removePhoto(Microsoft.Office.Interop.Visio.VisioUtils.MultiSetter ms, List<Shape> shpsToDelete)
         {
-            Microsoft.Office.Interop.Visio.Shape imageShape = ShapeExtensions.GetSubhapeByNameSafe(_visShp, SubshapeNames.Image);
+            Microsoft.Office.Interop.Visio.Shape imageShape = ShapeExtensions.GetSubshapeByNameSafe(_visShp, SubshapeNames.Image);
             if (imageShape != null)
             {
                 shpsToDelete.Add(imageShape);

@@ -81,7 +81,7 @@ namespace RalraTor.OrgChart.Visio.View
             if (ct == ComparisonType.AlwaysTrue) { return true; }
             if (ct == ComparisonType.AlwaysFalse) { return false; }
 
-            string data = shp.get_ShapeDataBylabel_ResultStr(q.FieldName);
+            string data = shp.get_ShapeDataByLabel_ResultStr(q.FieldName);
 
             return q.Evaluate(data);
 
