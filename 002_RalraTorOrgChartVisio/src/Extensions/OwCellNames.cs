@@ -28,7 +28,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
         public const string owGridUseColor = OwPositionShape.ShapeDataCellNames.GridUseColor;
         public const string owField01 = "User.owField01";
         public const string owField02 = "User.owField02";
-        public const string UnderbarInvisibleCell = ".Invisible";
+        public const string InvisibleCellSuffix = ".Invisible";
     }
 
     internal static class VisioNames
@@ -43,10 +43,10 @@ namespace RalraTor.OrgChart.Visio.Extensions
         {
             public const short RowId = 0;
             public const short RowReportsTo = 1;
-            public const short RowNamePreDot = 2;
-            public const short RowYellowReportId1 = 6;
-            public const short RowYellowReportId2 = 7;
-            public const short RowYellowReportId3 = 8;
+            public const short RowName = 2;
+            public const short RowDottedReportId1 = 6;
+            public const short RowDottedReportId2 = 7;
+            public const short RowDottedReportId3 = 8;
             public const short RowSortBy = 9;
             public const short RowPageName = 10;
         }

@@ -367,7 +367,7 @@ namespace RalraTor.OrgChart.Visio.View
                 // set name is not empty
                 if (!dt.NameField.IsEmptyDataField)
                 {
-                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowNamePreDot, dt.NameField.Name);   
+                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowName, dt.NameField.Name);   
                 }
                 if (!dt.IdField.IsEmptyDataField)
                 {
@@ -379,15 +379,15 @@ namespace RalraTor.OrgChart.Visio.View
                 }
                 if (!dt.DottedReportsTo1.IsEmptyDataField)
                 {
-                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowYellowReportId1, dt.DottedReportsTo1.Name);   
+                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowDottedReportId1, dt.DottedReportsTo1.Name);   
                 }
                 if (!dt.DottedReportsTo2.IsEmptyDataField)
                 {
-                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowYellowReportId2, dt.DottedReportsTo2.Name);   
+                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowDottedReportId2, dt.DottedReportsTo2.Name);   
                 }
                 if (!dt.DottedReportsTo3.IsEmptyDataField)
                 {
-                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowYellowReportId3, dt.DottedReportsTo3.Name);   
+                    master1.SetShapeData_LinkedRowNameAndLabel(OwRowNames.PositionData.RowDottedReportId3, dt.DottedReportsTo3.Name);   
                 }
                 if (!dt.SortByField.IsEmptyDataField)
                 {

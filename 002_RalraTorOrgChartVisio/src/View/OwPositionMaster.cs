@@ -29,9 +29,9 @@ namespace RalraTor.OrgChart.Visio.View {
             if (dm.IdField.Name == dm.NameField.Name) {
                 // If the key and name are the same field, the key is hidden so that
                 // only the name is displayed to the user
-                visShp[UserProps.owKey + UserProps.UnderbarInvisibleCell].ResultIU = 1;
+                visShp[UserProps.owKey + UserProps.InvisibleCellSuffix].ResultIU = 1;
             } else {
-                visShp[UserProps.owKey + UserProps.UnderbarInvisibleCell].ResultIU = 0;
+                visShp[UserProps.owKey + UserProps.InvisibleCellSuffix].ResultIU = 0;
             }
             _doCell(visShp, UserProps.owName, dm.NameField);
 
