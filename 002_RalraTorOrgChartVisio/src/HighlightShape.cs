@@ -153,7 +153,7 @@ namespace RalraTor.OrgChart.Visio
 				shpHL.DrawRectangle(0.1, 0.1, 0.15, 0.15);
 			}
 
-			shpHL.AddNamedRow((short)VisSectionIndices.visSectionUser, "Class_HighlightShape", (short)0);
+			shpHL.AddNamedRow((short)VisSectionIndices.visSectionUser, "Class_HighlightShape", (short)VisRowTags.visTagDefault);
 			shpHL.get_Cells("LockThemeColors").ResultIU = 1.0;
 			shpHL.get_Cells("LockThemeEffects").ResultIU = 1.0;
 			shpHL.get_Cells("FillForegnd").FormulaForceU = _currentShapeSheetColor;
@@ -163,7 +163,7 @@ namespace RalraTor.OrgChart.Visio
 			shpHL.get_Cells("Geometry1.NoLine").ResultIU = 1.0;
 			shpHL.get_Cells("Geometry2.NoLine").ResultIU = 1.0;
 
-			shpHL.AddNamedRow((short)VisSectionIndices.visSectionUser, "frameThickness", (short)0);
+			shpHL.AddNamedRow((short)VisSectionIndices.visSectionUser, "frameThickness", (short)VisRowTags.visTagDefault);
 
 			shpHL.get_Cells("Geometry1.X1").FormulaForceU = "0";
 			shpHL.get_Cells("Geometry1.Y1").FormulaForceU = "0";

@@ -4,13 +4,13 @@ namespace RalraTor.OrgChart.Visio.Extensions
 {
     public static class CellExtensions
     {
-        public static string ResultStrNoCast(this Microsoft.Office.Interop.Visio.Cell visCell)
+        public static string ResultStrNoCast(this Cell visCell)
         {
-            return visCell.get_ResultStrU(Microsoft.Office.Interop.Visio.VisUnitCodes.visNoCast);
+            return visCell.get_ResultStrU(VisUnitCodes.visNoCast);
         }
-        public static string ResultString(this Microsoft.Office.Interop.Visio.Cell visCell)
+        public static string ResultString(this Cell visCell)
         {
-            return visCell.get_ResultStrU(Microsoft.Office.Interop.Visio.VisUnitCodes.visUnitsString);
+            return visCell.get_ResultStrU(VisUnitCodes.visUnitsString);
         }
 
         // Copies a User row (value and prompt formulas) from one shape, e.g. a master's, to another;

@@ -18,16 +18,16 @@ namespace RalraTor.OrgChart.Visio.Extensions
         internal const short Row_Xform = (short)VisRowIndices.visRowXFormOut;
         internal const short Row_1DXform = (short)VisRowIndices.visRowXForm1D;
         internal const short Row_Fill = (short)VisRowIndices.visRowFill;
-        internal const short Row_GlueInfo = 17;
-        internal const short Row_ShapeLayout = 23;
+        internal const short Row_GlueInfo = (short)VisRowIndices.visRowGlue;
+        internal const short Row_ShapeLayout = (short)VisRowIndices.visRowShapeLayout;
         internal const short Row_Page = (short)VisRowIndices.visRowPage;
-        internal const short Row_PageLayout = 24;
+        internal const short Row_PageLayout = (short)VisRowIndices.visRowPageLayout;
 
         internal const short Row_Char = (short)VisRowIndices.visRowCharacter;
         internal const short Row_Text = (short)VisRowIndices.visRowText;
         internal const short Row_Paragraph = (short)VisRowIndices.visRowParagraph;
 
-        internal const short RowTag_Default = 0;
+        internal const short RowTag_Default = (short)VisRowTags.visTagDefault;
 
         //Unit codes
         internal const short Uc_ResultString = 231;
@@ -124,7 +124,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
         }
         public static SRC_Cell ShapeRouteStyle
         {
-            get { return new SRC_Cell((short)VisSectionIndices.visSectionObject, Row_ShapeLayout, 10); }
+            get { return new SRC_Cell((short)VisSectionIndices.visSectionObject, Row_ShapeLayout, (short)VisCellIndices.visSLORouteStyle); }
         }
     }
     public class SRC_Cell

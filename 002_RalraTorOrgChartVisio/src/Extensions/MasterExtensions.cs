@@ -11,7 +11,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
             if (visMst.Shapes.Count != 1)
             {
                 return false;
-            };
+            }
             //now we do it
             Master mst = visMst.Open();
             try

@@ -33,11 +33,11 @@ namespace RalraTor.OrgChart.Visio.Extensions
         {
             Selection sel = visPage.CreateSelection(VisSelectionTypes.visSelTypeAll, VisSelectMode.visSelModeSkipSuper, Missing.Value);
             // Convert.ToInt16(false) is 0, passed as the flags argument of DeleteEx.
-            short retVal = Convert.ToInt16(false);
+            short deleteFlags = Convert.ToInt16(false);
 
             try
             {
-                sel.DeleteEx(retVal);
+                sel.DeleteEx(deleteFlags);
             }
             catch (Exception ex)
             {
@@ -99,7 +99,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
             // view of another page is left alone.
             if(visWin.IsDrawingPageWindow())
             {
-                if(( visWin.Page as Page) is Page p && p == visPage)
+                if(visWin.Page is Page p && p == visPage)
                 {
                     visWin.ViewFit = 1;
                 }

@@ -1,3 +1,5 @@
+using Microsoft.Office.Interop.Visio;
+
 namespace RalraTor.OrgChart.Visio.ShapeSheetWrapper
 {
     /// <summary>
@@ -5,6 +7,6 @@ namespace RalraTor.OrgChart.Visio.ShapeSheetWrapper
     /// </summary>
     public enum ShapeVertices : short
     {
-        VisBoundingExtents = 65
+        VisBoundingExtents = (short)(VisBoundingBoxArgs.visBBoxUprightWH | VisBoundingBoxArgs.visBBoxIncludeDataGraphics)
     }
 }
