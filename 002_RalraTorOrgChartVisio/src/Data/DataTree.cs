@@ -121,7 +121,7 @@ namespace RalraTor.OrgChart.Visio.Data
                 DataTreeNode nd = new DataTreeNode();
                 nd.DataRowId = id;
 
-                nd.OrgId = ((object)rowdata.GetValue(keyIndex)).ToString();
+                nd.OrgId = rowdata.GetValue(keyIndex).ToString();
                 if (nd.OrgId.EndsWith(".0"))
                 {
                     nd.OrgId = nd.OrgId.Substring(0, nd.OrgId.Length - 2);

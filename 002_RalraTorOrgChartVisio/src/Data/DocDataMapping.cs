@@ -29,8 +29,7 @@ namespace RalraTor.OrgChart.Visio.Data
 				return null;
 			}
 
-			DataMapping dm = XmlUtils.DeserializeFromString<DataMapping>(strCustMap);
-			return dm;
+			return XmlUtils.DeserializeFromString<DataMapping>(strCustMap);
 		}
 
 		public static void SetDataMapping(Document visDoc, DataMapping dm)

@@ -43,9 +43,7 @@ namespace RalraTor.OrgChart.Visio.Data
 	{
 		public static string ComparisonTypeToString(ComparisonType type)
 		{
-			ComparisonType ct = type;
-
-			switch (ct)
+			switch (type)
 			{
 				case ComparisonType.Contains:
 					return Resource.Comparison_Contains;
@@ -97,14 +95,14 @@ namespace RalraTor.OrgChart.Visio.Data
 		public static Dictionary<string, ComparisonType> GetAllComparisons()
 		{
 			Dictionary<string, ComparisonType> retval = new Dictionary<string, ComparisonType>();
-			ComparisonType[] typesArray = (ComparisonType[])ComparisonType.GetValues(typeof(ComparisonType));
+			ComparisonType[] typesArray = (ComparisonType[])Enum.GetValues(typeof(ComparisonType));
 
-			foreach (ComparisonType srqc in typesArray)
+			foreach (ComparisonType comparison in typesArray)
 			{
-				string name = Queries.ComparisonTypeToString(srqc);
+				string name = ComparisonTypeToString(comparison);
 
 				if (!String.IsNullOrEmpty(name))
-					retval.Add(name, srqc);
+					retval.Add(name, comparison);
 
 			}
 			return retval;

@@ -109,7 +109,7 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
        toEx.Add(x);
       }
 
-      m_getAllChildElements((elParent as XmlNode), allels);
+      m_getAllChildElements(elParent, allels);
 
       // Walks backwards so RemoveAt does not shift items that have not yet been checked.
       for (int i = allels.Count - 1; i >= 0; i--) {

@@ -113,12 +113,12 @@ namespace RalraTor.OrgChart.Tools
 
 					int ctr = 0;
 					string additional = string.Empty;
-					while ((true)) {
+					while (true) {
 						tempFullName = System.IO.Path.Combine(tempFolder, fileName + additional + "." + res);
 						if (!File.Exists(tempFullName)) {
 							break;
 						}
-						ctr = (ctr + 1);
+						ctr = ctr + 1;
 						additional = string.Format("_{0:000}", ctr);
 					}
 				}

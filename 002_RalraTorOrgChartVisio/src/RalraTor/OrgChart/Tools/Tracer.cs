@@ -51,7 +51,7 @@ namespace RalraTor.OrgChart.Tools
 				_TraceListener = new TextWriterTraceListener(stream);
 				System.Diagnostics.Trace.Listeners.Add(_TraceListener);
 
-				if ((!string.IsNullOrEmpty(_ApplicationInformation))) {
+				if (!string.IsNullOrEmpty(_ApplicationInformation)) {
 					AddMessage(_ApplicationInformation);
 				}
 			}
@@ -60,7 +60,7 @@ namespace RalraTor.OrgChart.Tools
 		public static void AddMessage(long startTicks, string message)
 		{
 			DateTime d = DateTime.Now;
-			if ((_TraceListener == null)) {
+			if (_TraceListener == null) {
 				setUpTracing();
 			}
 
@@ -81,7 +81,7 @@ namespace RalraTor.OrgChart.Tools
 
 		public static void CloseTracing()
 		{
-			if ((_TraceListener != null)) {
+			if (_TraceListener != null) {
 				Trace.Flush();
 				_TraceListener.Close();
 				_TraceListener = null;

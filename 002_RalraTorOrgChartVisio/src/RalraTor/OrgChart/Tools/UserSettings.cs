@@ -226,9 +226,7 @@ namespace RalraTor.OrgChart.Tools
     #region Internal Methods
     internal bool CheckVersion()
     {
-      var ret = true;
-
-      return ret;
+      return true;
     }
     #endregion
 

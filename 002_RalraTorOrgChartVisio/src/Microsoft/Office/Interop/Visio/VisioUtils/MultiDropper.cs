@@ -21,7 +21,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// Visio page on which to drop the shapes.
         /// It's assumed that the shapes have already been assigned a Visio document.
         /// </summary>
-        private Microsoft.Office.Interop.Visio.Page _visPg;
+        private Page _visPg;
 
         /// <summary>
         /// Used in the communication with Visio.
@@ -52,7 +52,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// Constructor.
         /// </summary>
         /// <param name="visPage"></param>
-        public MultiDropper(Microsoft.Office.Interop.Visio.Page visPage)
+        public MultiDropper(Page visPage)
         {
             _visPg = visPage;
             this.Clear();

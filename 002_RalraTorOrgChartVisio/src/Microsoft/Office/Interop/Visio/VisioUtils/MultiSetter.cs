@@ -24,7 +24,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// Visio page on which the shapes and/or formulas reside.
         /// It's assumed that the shapes have already been assigned a Visio document.
         /// </summary>
-        private Microsoft.Office.Interop.Visio.Page _visPg;
+        private Page _visPg;
 
         /// <summary>
         /// Cell from which the formula is take. Like "Width".
@@ -50,7 +50,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// Constructor.
         /// </summary>
         /// <param name="visPage"></param>
-        public MultiSetter(Microsoft.Office.Interop.Visio.Page visPage)
+        public MultiSetter(Page visPage)
         {
             _visPg = visPage;
             this.Clear();

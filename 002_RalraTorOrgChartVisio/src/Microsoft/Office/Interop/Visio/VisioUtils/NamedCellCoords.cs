@@ -31,11 +31,11 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// <returns></returns>
         public static NamedCellCoords FromCellNames(IEnumerable<string> cellnamesU, Visio.Shape visShape)
         {
-            NamedCellCoords sdvcFound = new NamedCellCoords();
+            NamedCellCoords ncc = new NamedCellCoords();
 
             // Apply new NamedCellCoord(string cellnameU, Shape visShape) to each item in the Ienumerable.
-            sdvcFound.AddRange(cellnamesU.Select(cellnameU => { return new NamedCellCoord(cellnameU, visShape); }));
-            return sdvcFound;
+            ncc.AddRange(cellnamesU.Select(cellnameU => { return new NamedCellCoord(cellnameU, visShape); }));
+            return ncc;
         }
 
         /// <summary>
@@ -80,8 +80,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// <param name="visShape"></param>
         private void _addItem(string cellnameU, Visio.Shape visShape)
         {
-            NamedCellCoord sdvc = new NamedCellCoord(cellnameU, visShape);
-            this.Add(sdvc);
+            this.Add(new NamedCellCoord(cellnameU, visShape));
         }
     }
 
@@ -120,7 +119,7 @@ namespace Microsoft.Office.Interop.Visio.VisioUtils
         /// </summary>
         /// <param name="cellnameU"></param>
         /// <param name="visShape"></param>
-        public NamedCellCoord(string cellnameU, global::Microsoft.Office.Interop.Visio.Shape visShape)
+        public NamedCellCoord(string cellnameU, Visio.Shape visShape)
         {
             // The lookup by name decides existence; only when it succeeds is the cell fetched and
             // its coordinates paired with the shape ID, narrowed to short.
