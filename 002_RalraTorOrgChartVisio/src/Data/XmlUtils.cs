@@ -79,8 +79,7 @@ namespace RalraTor.OrgChart.Visio.Data
 				serializer = new XmlSerializer(typeof(T));
 				reader = new StreamReader(fileName);
 
-				T result = (T)serializer.Deserialize(reader);
-				return result;
+				return (T)serializer.Deserialize(reader);
 			}
 			catch (Exception ex)
 			{
@@ -106,8 +105,7 @@ namespace RalraTor.OrgChart.Visio.Data
 				serializer = new XmlSerializer(typeof(T));
 				reader = new StringReader(xmlText);
 
-				T result = (T)serializer.Deserialize(reader);
-				return result;
+				return (T)serializer.Deserialize(reader);
 			}
 			catch (Exception ex)
 			{

@@ -44,7 +44,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                 Array data = recset.GetRowData(rowid);
                 string id = data.GetValue(colInt).ToString();
                 string remainder = id.Substring(prefixLength, id.Length - prefixLength);
-                if ((remainder) != "0" && remainder.IndexOf('.') < 0)
+                if (remainder != "0" && remainder.IndexOf('.') < 0)
                 {
                     result.Add(rowid);
                 }

@@ -31,8 +31,7 @@ namespace RalraTor.OrgChart.Visio.OwExtensions
             {
                 if (OwPositionShape.IsPositionShape(visShp) && !added.Contains(visShp.ID))
                 {
-                    OwPositionShape opshp = new OwPositionShape(visShp);
-                    opshps.Add(opshp);
+                    opshps.Add(new OwPositionShape(visShp));
                     added.Add(visShp.ID);
                 }
             }

@@ -192,8 +192,7 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
       try {
         deser = new System.Xml.Serialization.XmlSerializer(typeof(T));
         tr = new System.IO.StreamReader(fileName);
-        T importedObject = (T) deser.Deserialize(tr);
-        return importedObject;
+        return (T) deser.Deserialize(tr);
       } catch (Exception ex) {
         throw ex;
       } finally {
@@ -215,8 +214,7 @@ namespace RalraTor.OrgChart.Visio.Utilities.Xml {
       try {
         deser = new System.Xml.Serialization.XmlSerializer(typeof(T));
         tr = new StringReader(xmlText);
-        T importedObject = (T) deser.Deserialize(tr);
-        return importedObject;
+        return (T) deser.Deserialize(tr);
       } catch (Exception ex) {
         throw ex;
       } finally {
