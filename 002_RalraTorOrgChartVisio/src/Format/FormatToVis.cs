@@ -13,7 +13,6 @@ using RalraTor.OrgChart.Visio.Extensions;
 using RalraTor.OrgChart.Wpf.Extensions;
 using VisExt = RalraTor.OrgChart.Visio.Extensions;
 using Orc = RalraTor.OrgChart.CustomControls;
-using System.Windows.Media;
 #endregion
 
 namespace RalraTor.OrgChart.Visio.Format
@@ -198,7 +197,7 @@ namespace RalraTor.OrgChart.Visio.Format
       {
         return;
       }
-      var sel = ((IVPage)_photoShpsToDelete[0].ContainingPage).CreateSelection(VisSelectionTypes.visSelTypeEmpty, VisSelectMode.visSelModeSkipSuper);
+      var sel = _photoShpsToDelete[0].ContainingPage.CreateSelection(VisSelectionTypes.visSelTypeEmpty, VisSelectMode.visSelModeSkipSuper);
       foreach (var shp in _photoShpsToDelete)
       {
         _ = sel.Select(shp.ContainingShape, (short)VisSelectArgs.visSelect);//just select the photo stuff under a container to avoid selecting things like data graphics
@@ -306,26 +305,26 @@ namespace RalraTor.OrgChart.Visio.Format
           var fsCount = filteredFms.Count;
           for (int i = 0; i < 15; i++)
           {
-            var ownFiCell = VisExt.Cells_SRC.UserValueCell(visShp, "User.owField" + i.ToString("00"));
+            var owFieldCell = VisExt.Cells_SRC.UserValueCell(visShp, "User.owField" + i.ToString("00"));
             if (i < fsCount)
             {
               if (filteredFms[i] is TextFieldFormat tff)
               {
-                string labl;
+                string fieldFormula;
                 if (tff.ShowLabel)
                 {
-                  labl = "Prop." + tff.RowName + ".Label&\": \"&Prop." + tff.RowName;
+                  fieldFormula = "Prop." + tff.RowName + ".Label&\": \"&Prop." + tff.RowName;
                 }
                 else
                 {
-                  labl = "Prop." + tff.RowName;
+                  fieldFormula = "Prop." + tff.RowName;
                 }
-                _multiSetter.AddFormula(shpID, ownFiCell, labl);
+                _multiSetter.AddFormula(shpID, owFieldCell, fieldFormula);
               }
             }
             else
             {
-              _multiSetter.AddFormula(shpID, ownFiCell, "User.owUnusedField");
+              _multiSetter.AddFormula(shpID, owFieldCell, "User.owUnusedField");
             }
           }
 
@@ -375,7 +374,7 @@ namespace RalraTor.OrgChart.Visio.Format
       }
     }
 
-    private int _getFontIndex(string fontname)
+    private int _getFontID(string fontname)
     {
       if (_fontLookup.Keys.Contains(fontname))
       {
@@ -396,8 +395,7 @@ namespace RalraTor.OrgChart.Visio.Format
       _valsAndFrmls = new List<ValsAndFormulas>();
       foreach (FieldFormatBase fb in fms)
       {
-        var type = fb.GetType();
-        if (type == typeof(TextFieldFormat))
+        if (fb.GetType() == typeof(TextFieldFormat))
         {
           if (fb is TextFieldFormat tff)
           {
@@ -410,7 +408,7 @@ namespace RalraTor.OrgChart.Visio.Format
     private ValsAndFormulas _getTextFieldFormatValsAndFormulas(TextFieldFormat tff)
     {
       var vaf = new ValsAndFormulas();
-      vaf.CharFont = _getFontIndex(tff.CharFontFamily.Source);
+      vaf.CharFont = _getFontID(tff.CharFontFamily.Source);
       vaf.CharSize = tff.CharPointSize / 72d;
       var style = 0d;
       if (tff.CharFontStyle == FontStyles.Italic)
@@ -445,7 +443,7 @@ namespace RalraTor.OrgChart.Visio.Format
       return vaf;
     }
 
-    private void _setVisFillFromBrush(ValsAndFormulas vaf, System.Windows.Media.Brush br)
+    private void _setVisFillFromBrush(ValsAndFormulas vaf, Brush br)
     {
       var sbr = br as SolidColorBrush;
       if (sbr.Color.A == 0)
@@ -462,7 +460,7 @@ namespace RalraTor.OrgChart.Visio.Format
       vaf.FillBkgnd = colorFormula;
     }
 
-    private void _getVisFillFgBgPattern(System.Windows.Media.Brush br, out string foregnd, out string bkgnd, out double pattern)
+    private void _getVisFillFgBgPattern(Brush br, out string foregnd, out string bkgnd, out double pattern)
     {
       var sbr = br as SolidColorBrush;
       if (sbr.Color.A == 0)
