@@ -65,8 +65,7 @@ namespace RalraTor.OrgChart.Visio.Format
       }
 
       // CharSize
-      var charSize = subshp.GetProperty(PositionSubshape.Properties.CharSize);
-      tff.CharPointSize = charSize;
+      tff.CharPointSize = subshp.GetProperty(PositionSubshape.Properties.CharSize);
 
       // FillColor
       if (subshp.GetProperty(PositionSubshape.Properties.FillPattern) == 0)
@@ -80,17 +79,17 @@ namespace RalraTor.OrgChart.Visio.Format
       }
 
       // ParagraphAlignment
-      var charHorzAlign = (int)subshp.GetProperty(PositionSubshape.Properties.ParaHorzAlign);
-      var charpHorzAlign = TextAlignment.Center;//default
-      if (charHorzAlign == 0)
+      var paraHorzAlign = (int)subshp.GetProperty(PositionSubshape.Properties.ParaHorzAlign);
+      var paragraphAlignment = TextAlignment.Center;//default
+      if (paraHorzAlign == 0)
       {
-        charpHorzAlign = TextAlignment.Left;
+        paragraphAlignment = TextAlignment.Left;
       }
-      else if (charHorzAlign == 2)
+      else if (paraHorzAlign == 2)
       {
-        charpHorzAlign = TextAlignment.Right;
+        paragraphAlignment = TextAlignment.Right;
       }
-      tff.ParagraphAlignment = charpHorzAlign;
+      tff.ParagraphAlignment = paragraphAlignment;
 
       // ShowLabel
       tff.ShowLabel = subshp.ShowLabel;
@@ -131,13 +130,13 @@ namespace RalraTor.OrgChart.Visio.Format
         var opshape = new Visio.View.OwPositionShape(_visShp);
 
         bfmt.PhotoSize = opshape.PhotoSize;
-        var phtDisplaay = opshape.PhotoDisplayPosition;
-        if (phtDisplaay == View.PhotoDisplayPositions.Left)
+        var photoPosition = opshape.PhotoDisplayPosition;
+        if (photoPosition == View.PhotoDisplayPositions.Left)
         {
           bfmt.HadPhoto = true;
           bfmt.PhotoDisplay = Orc.OrgPhotoDisplayControl.OrgPhotoDisplayOptions.ShowLeft;
         }
-        else if (phtDisplaay == View.PhotoDisplayPositions.Right)
+        else if (photoPosition == View.PhotoDisplayPositions.Right)
         {
           bfmt.HadPhoto = true;
           bfmt.PhotoDisplay = Orc.OrgPhotoDisplayControl.OrgPhotoDisplayOptions.ShowRight;
@@ -195,9 +194,8 @@ namespace RalraTor.OrgChart.Visio.Format
       var g = visClr.Green;
       var b = visClr.Blue;
       var wpfClr = System.Windows.Media.Color.FromRgb((byte)r, (byte)g, (byte)b);
-      var sbr = new SolidColorBrush(wpfClr);
 
-      return sbr;
+      return new SolidColorBrush(wpfClr);
     }
     #endregion
   }
