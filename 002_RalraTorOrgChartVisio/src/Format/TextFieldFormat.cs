@@ -15,7 +15,7 @@ namespace RalraTor.OrgChart.Visio.Format
         FontWeight _charFontWeight = FontWeights.Normal;
         FontStyle _charFontStyle = FontStyles.Normal;
         Brush _textColor = new SolidColorBrush(Colors.Black);
-        TextAlignment _parAlgn;
+        TextAlignment _paragraphAlignment;
         Brush _fillColor = new SolidColorBrush(Colors.White);
         bool _showLabel;
         #endregion
@@ -84,12 +84,12 @@ namespace RalraTor.OrgChart.Visio.Format
         }
         public TextAlignment ParagraphAlignment
         {
-            get { return _parAlgn; }
+            get { return _paragraphAlignment; }
             set
             {
-                if (value != _parAlgn)
+                if (value != _paragraphAlignment)
                 {
-                    _parAlgn = value;
+                    _paragraphAlignment = value;
                     NotifyPropertyChanged("ParagraphAlignment");
                 }
             }
@@ -144,7 +144,7 @@ namespace RalraTor.OrgChart.Visio.Format
         }
         public TextFieldFormat GetCopy()
         {
-            TextFieldFormat retVal = new TextFieldFormat
+            return new TextFieldFormat
             {
                 BoxPadding = new Thickness(this.BoxPadding.Left, this.BoxPadding.Top, this.BoxPadding.Right, this.BoxPadding.Bottom),
                 CharFontFamily = this.CharFontFamily,
@@ -159,7 +159,6 @@ namespace RalraTor.OrgChart.Visio.Format
                 ShowLabel = this.ShowLabel,
                 TextColor = this.TextColor
             };
-            return retVal;
         }
 
         #region Constructors
