@@ -89,7 +89,7 @@ namespace RalraTor.OrgChart.Visio.Format
             double g = 0;
             double b = 0;
 
-            double temp1, temp2, temp3;
+            double temp1, temp2;
 
             if (_l == 0)  // lightness is 0
             {
@@ -110,20 +110,20 @@ namespace RalraTor.OrgChart.Visio.Format
 
                     temp2 = _l <= 0.5 ? _l * (1 + _s) : _l + _s - (_l * _s);
                     temp1 = 2d * _l - temp2;
-                    double[] temp3b = { _h + 0.3333333333333333, _h, _h - 0.3333333333333333 };
+                    double[] temp3 = { _h + 0.3333333333333333, _h, _h - 0.3333333333333333 };
                     var channels = new double[3];
 
                     for (int i = 0; i < 3; i++)
                     {
-                        if (temp3b[i] < 0d) temp3b[i] += 1d;
-                        if (temp3b[i] > 1d) temp3b[i] -= 1d;
+                        if (temp3[i] < 0d) temp3[i] += 1d;
+                        if (temp3[i] > 1d) temp3[i] -= 1d;
 
-                        if (6d * temp3b[i] < 1d)
-                            channels[i] = temp1 + (temp2 - temp1) * temp3b[i] * 6d;
-                        else if (2d * temp3b[i] < 1d)
+                        if (6d * temp3[i] < 1d)
+                            channels[i] = temp1 + (temp2 - temp1) * temp3[i] * 6d;
+                        else if (2d * temp3[i] < 1d)
                             channels[i] = temp2;
-                        else if (3d * temp3b[i] < 2d)
-                            channels[i] = temp1 + (temp2 - temp1) * (0.6666666666666666 - temp3b[i]) * 6d;
+                        else if (3d * temp3[i] < 2d)
+                            channels[i] = temp1 + (temp2 - temp1) * (0.6666666666666666 - temp3[i]) * 6d;
                         else
                             channels[i] = temp1;
 

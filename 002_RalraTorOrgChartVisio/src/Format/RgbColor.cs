@@ -60,13 +60,13 @@ namespace RalraTor.OrgChart.Visio.Format
 
         public HslColor ToVisHsl()
         {
-            System.Drawing.Color o = Color.FromArgb(0
+            System.Drawing.Color color = Color.FromArgb(0
 , (int)(255 * _r), (int)(255 * _g), (int)(255 * _b));
-            double h = o.GetHue() / (double)360;
-            double s = o.GetSaturation();
-            double l = o.GetBrightness();
+            double h = color.GetHue() / (double)360;
+            double s = color.GetSaturation();
+            double l = color.GetBrightness();
 
-            return new RalraTor.OrgChart.Visio.Format.HslColor(h, s, l);
+            return new HslColor(h, s, l);
         }
 
         public RgbColor GetMsoTint(int pct)
