@@ -181,7 +181,7 @@ namespace RalraTor.OrgChart.Visio.Format
                 
                 System.Array dependentCells = propNameCell.Dependents;
 
-                string userCellNamePrefix = "User." + PositionShape.UserCellNamePrefix;
+                string userCellNamePrefix = "User." + UserCellNamePrefix;
 
                 foreach(Cell cell in dependentCells)
                 {
@@ -203,8 +203,8 @@ namespace RalraTor.OrgChart.Visio.Format
                 {
                     // Unmapped fields are keyed by label followed by row name, so they sort by
                     // label, and rows sharing a label still get distinct keys.
-                    string label = fmi.Label + fmi.RowName;
-                    unmappedFieldsList.Add(label, fmi);
+                    string sortKey = fmi.Label + fmi.RowName;
+                    unmappedFieldsList.Add(sortKey, fmi);
                 }
             }
 
