@@ -33,8 +33,8 @@ namespace RalraTor.OrgChart.Visio.View
             FormatGraphicalAttributes = true;
             PostFormattingLayoutAction = null;
 
-            VisToFormat formaker = new VisToFormat(opshpKey.Shape);
-            FormatSet = formaker.GetFormattingSet();
+            VisToFormat visToFormat = new VisToFormat(opshpKey.Shape);
+            FormatSet = visToFormat.GetFormattingSet();
         }
 
         /// <summary>
@@ -47,13 +47,13 @@ namespace RalraTor.OrgChart.Visio.View
             {
                 return;
             }
-            FormatToVis fterformatter = new FormatToVis(_photoFolderPath);
-            fterformatter.FormatGraphicalAttributes = FormatGraphicalAttributes;
-            fterformatter.FormatDisplayFields = FormatDisplayFields;
-            fterformatter.MatchSizes = MatchSizes;
+            FormatToVis setter = new FormatToVis(_photoFolderPath);
+            setter.FormatGraphicalAttributes = FormatGraphicalAttributes;
+            setter.FormatDisplayFields = FormatDisplayFields;
+            setter.MatchSizes = MatchSizes;
             foreach (OwPositionShape opshp in opshps)
             {
-                fterformatter.SetToShape(opshp, FormatSet, MatchSizes); 
+                setter.SetToShape(opshp, FormatSet, MatchSizes); 
             }
             if (PostFormattingLayoutAction != null)
             {
@@ -85,15 +85,15 @@ namespace RalraTor.OrgChart.Visio.View
             ShapeSelector selector = new ShapeSelector(masterSel, selscope);
             var sels = selector.GetSelections();
 
-            FormatToVis fter = new FormatToVis(_photoFolderPath);
-            fter.FormatGraphicalAttributes = FormatGraphicalAttributes;
-            fter.FormatDisplayFields = FormatDisplayFields;
-            fter.MatchSizes = MatchSizes;
+            FormatToVis setter = new FormatToVis(_photoFolderPath);
+            setter.FormatGraphicalAttributes = FormatGraphicalAttributes;
+            setter.FormatDisplayFields = FormatDisplayFields;
+            setter.MatchSizes = MatchSizes;
             
             foreach (Selection sel in sels)
             {
                 OwPositionShapes posToFormat = OwPositionShapes.GetSelectedPositionShapes(sel);
-                fter.SetToShapes(posToFormat, fmtset, false);
+                setter.SetToShapes(posToFormat, fmtset, false);
                 if (PostFormattingLayoutAction != null)
                 {
                     PostFormattingLayoutAction(posToFormat);
