@@ -73,14 +73,11 @@ namespace RalraTor.OrgChart.Visio.Test {
       if (shp == null) {
         return null;
       }
-      OwPositionShape thisOs = null;
       // Shapes that are not position shapes, such as part shapes, give null rather than a wrapper.
       if (OwPositionShape.IsPositionShape(shp) == false) {
         return null;
       }
-      thisOs = new OwPositionShape(shp);
-
-      return thisOs;
+      return new OwPositionShape(shp);
     }
 
 
