@@ -66,11 +66,11 @@ namespace RalraTor.OrgChart.Visio.Ribbon
         /// <summary>
         /// The action parameter is an Action and is stored in the wider Delegate property.
         /// </summary>
-        public GalleryData(string id, string label, string imagePath, System.Action action)
+        public GalleryData(string id, string label, string imageFilename, System.Action action)
         {
             Id = id;
             Label = label;
-            ImageFilename = imagePath;
+            ImageFilename = imageFilename;
             Action = action;
         }
     }

@@ -97,7 +97,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
       if (_owApp == null) { return _notLoadedMessage; }
       switch (control.Id) {
         case "owNewToVisLnk2":
-          return System.IO.Path.Combine(_owApp.AddinPath, @"Help\Getting Started Guide.pdf");
+          return Path.Combine(_owApp.AddinPath, @"Help\Getting Started Guide.pdf");
         default:
           return "http://www.product-site.example";
       }
@@ -136,8 +136,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
           if ((ct <= 0) || (ct >= 1000000)) { return Resource.GetText_owLicenseRecordCtValue_Unlimited; }
           return ct.ToString();
         case "owVersionValue":
-          string verVal = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-          return verVal;
+          return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         case "owBtnToggleTracing":
           if (Tracer.TracingOn) { return Resource.GetText_owBtnToggleTracing_Off; }
           return Resource.GetText_owBtnToggleTracing_On;
@@ -198,10 +197,10 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
         case "owExportToPowerPoint": return Resource.GetText_owExportToPowerPoint;
 
       // Tab two:
-        case "groupTools": return Resource.GetText_groupTools; ;
-        case "groupEditing": return Resource.GetText_groupEditing; ;
-        case "groupView": return Resource.GetText_groupView; ;
-        case "groupExtra": return Resource.GetText_groupExtra; ;
+        case "groupTools": return Resource.GetText_groupTools;
+        case "groupEditing": return Resource.GetText_groupEditing;
+        case "groupView": return Resource.GetText_groupView;
+        case "groupExtra": return Resource.GetText_groupExtra;
         case "owHelp": return Resource.GetText_owHelp;
         case "owFeedback": return Resource.GetText_owFeedback;
 
@@ -469,8 +468,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
       return _layoutGalleryData.Count;
     }
     public void GetLayoutItemAction(Office.IRibbonControl control, string selectedId, int selectedIndex) {
-      Delegate dg = null;
-      dg = _layoutGalleryData.GetAction(selectedIndex);
+      Delegate dg = _layoutGalleryData.GetAction(selectedIndex);
       if (dg != null) {
         dg.DynamicInvoke();
       }
@@ -531,7 +529,7 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
       return null;
     }
     #endregion static functions
-    #endregion Ribbon callbacks
     #endregion Callbacks
+    #endregion Ribbon callbacks
   }
 }
