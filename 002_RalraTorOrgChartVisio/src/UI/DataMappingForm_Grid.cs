@@ -71,10 +71,10 @@ namespace RalraTor.OrgChart.Visio.UI
                     foreach (int thisRowId in fieldRecords)
                     {
                         Array thisRowData = _vdr.GetRowData(thisRowId);
-                        string thisRowfield = thisRowData.GetValue(thisDataField.ColumnId - 1).ToString();
-                        if (!tempFieldValues.ContainsKey(thisRowfield))
+                        string thisRowValue = thisRowData.GetValue(thisDataField.ColumnId - 1).ToString();
+                        if (!tempFieldValues.ContainsKey(thisRowValue))
                         {
-                            tempFieldValues.Add(thisRowfield, thisRowfield);
+                            tempFieldValues.Add(thisRowValue, thisRowValue);
                         }
                     }
                     System.Collections.Specialized.StringCollection valueCollection = new System.Collections.Specialized.StringCollection();

@@ -119,11 +119,11 @@ namespace RalraTor.OrgChart.Visio.UI
             IdAndReportsToIdIdentical
         }
 
-        public static void Warning_DataMappingErrors(DataMappingErrors theBob)
+        public static void Warning_DataMappingErrors(DataMappingErrors mappingError)
         {
             string msg;
 
-            switch (theBob)
+            switch (mappingError)
             {
                 case DataMappingErrors.IdNotMapped:
                     msg = Resource.DataMappingErrors_IdNotMapped;
