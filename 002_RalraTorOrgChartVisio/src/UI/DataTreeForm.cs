@@ -41,7 +41,7 @@ namespace RalraTor.OrgChart.Visio.UI
 
 		private void treebutton_Click(object sender, RoutedEventArgs e)
 		{
-			if (e.OriginalSource.GetType() == typeof(System.Windows.Controls.Button))
+			if (e.OriginalSource.GetType() == typeof(Button))
 			{
 				Button b = e.OriginalSource as Button;
 				if (b.DataContext != null)

@@ -186,7 +186,6 @@ namespace RalraTor.OrgChart.Visio.UI
 
         private void PositionShapeListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            object o = this.TextFieldToolbar.DataContext;
             // Marking the event handled keeps this selection change from reaching handlers on
             // enclosing elements.
             e.Handled = true;
@@ -406,10 +405,10 @@ namespace RalraTor.OrgChart.Visio.UI
             TextFieldFormat tffmatch = mi.Tag as TextFieldFormat;
             if (tffmatch == null) return;
 
-            TextFieldFormat tffoff = this.PositionShapeListBox.SelectedItem as TextFieldFormat;
-            if (tffoff == null) return;
+            TextFieldFormat tffSelected = this.PositionShapeListBox.SelectedItem as TextFieldFormat;
+            if (tffSelected == null) return;
 
-            this._matchTextFieldStyles(tffmatch, tffoff);
+            this._matchTextFieldStyles(tffmatch, tffSelected);
 
             // Removing the items here, as well as on Closed, lets the next opening rebuild the
             // list for whichever field is then selected.

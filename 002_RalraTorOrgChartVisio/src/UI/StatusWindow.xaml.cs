@@ -45,7 +45,7 @@ namespace RalraTor.OrgChart.Visio.UI
         }
         #endregion
         #region --- events and event handlers ---
-        public void StartProcess2(Microsoft.Office.Interop.Visio.Application visApp)
+        public void StartProcess(Microsoft.Office.Interop.Visio.Application visApp)
         {
            _visApp = visApp;
             _bw = new BackgroundWorker(); 

@@ -30,10 +30,8 @@ namespace RalraTor.OrgChart.Visio.UI.Converters
             {
                 sThisNode = string.Format(Resource.GetText_DataTreeForm_ReportsTo2, new object[] { node.ParentNode.Name, node.ParentOrgId });
             }
-            string sNodeInfo = string.Format(Resource.GetText_DataTreeForm_NodeInfo, new object[] {
+            return string.Format(Resource.GetText_DataTreeForm_NodeInfo, new object[] {
                 node.OrgId, node.ChildCount, node.DescendantCount, node.Level, sThisNode });
-
-            return sNodeInfo;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -97,24 +95,24 @@ namespace RalraTor.OrgChart.Visio.UI.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            int inpar_code = 0;
+            int alignmentCode = 0;
 
             switch ((TextAlignment)value)
             {
                 case TextAlignment.Left:
-                    inpar_code = 0;
+                    alignmentCode = 0;
                     break;
                 case TextAlignment.Center:
-                    inpar_code = 1;
+                    alignmentCode = 1;
                     break;
                 case TextAlignment.Right:
-                    inpar_code = 2;
+                    alignmentCode = 2;
                     break;
                 default:
-                    inpar_code = 0;
+                    alignmentCode = 0;
                     break;
             }
-            return inpar_code;
+            return alignmentCode;
         }
     } // end public class ParagraphAlignmentConverter : IValueConverter
 
