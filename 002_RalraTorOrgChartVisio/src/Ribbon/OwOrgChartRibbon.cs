@@ -418,49 +418,49 @@ namespace RalraTor.OrgChart.Visio.Ribbon {
       gd = new GalleryData("owLayoutHorizontal",
                             Resource.LayoutGallery_owLayoutHorizontal, 
                             "LayoutHorizontal.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.Horizontal); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.Horizontal); });
       _layoutGalleryData.Add(gd);
       
       gd = new GalleryData("owLayoutStaggered",
                             Resource.LayoutGallery_owLayoutStaggered, 
                             "LayoutStaggered.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.Staggered); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.Staggered); });
       _layoutGalleryData.Add(gd);
       
       gd = new GalleryData("owLayout_2_Col",
                             Resource.LayoutGallery_owLayout_2_Col, 
                             "Layout_2_Col.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.Columns_2); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.Columns_2); });
       _layoutGalleryData.Add(gd);
       
       gd = new GalleryData("owLayout_4_Col",
                             Resource.LayoutGallery_owLayout_4_Col, 
                             "Layout_4_Col.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.Columns_4); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.Columns_4); });
       _layoutGalleryData.Add(gd);
 
       gd = new GalleryData("owLayout_6_Col",
                             Resource.LayoutGallery_owLayout_6_Col, 
                             "Layout_6_Col.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.Columns_6); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.Columns_6); });
       _layoutGalleryData.Add(gd);
       
       gd = new GalleryData("owLayoutVerticalLeft", 
                             Resource.LayoutGallery_owLayoutVerticalLeft, 
                             "LayoutVerticalLeft.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.VerticalLeft); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.VerticalLeft); });
       _layoutGalleryData.Add(gd);
       
       gd = new GalleryData("owLayoutVerticalRight",
                             Resource.LayoutGallery_owLayoutVerticalRight, 
                             "LayoutVerticalRight.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.VerticalRight); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.VerticalRight); });
       _layoutGalleryData.Add(gd);
 
       gd = new GalleryData("owLayoutCompactListSimple",
                             Resource.LayoutGallery_owLayoutCompactListSimple,
                             "Layout_CompactSimple.png",
-                            delegate { _owApp.Layout2(LayoutStyleTypes.CompactListSimple); });
+                            delegate { _owApp.Layout(LayoutStyleTypes.CompactListSimple); });
       _layoutGalleryData.Add(gd);
 
       _layoutGalleryInitialized = true;

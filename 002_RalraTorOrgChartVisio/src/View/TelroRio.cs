@@ -172,7 +172,7 @@ namespace RalraTor.OrgChart.Visio.View
 				                    Resource.Command_LayoutUndo);
 		}
 		
-		internal void Layout2(LayoutStyleTypes style)
+		internal void Layout(LayoutStyleTypes style)
 		{
 			this._killFormatPainter();
 			Executor.RunCommand
@@ -182,8 +182,8 @@ namespace RalraTor.OrgChart.Visio.View
 				                if (owdoc != null)
 				                {
 				                	
-				                	bool allPages = true;
-				                	owdoc.Layout(style, allPages);
+				                	bool forceTidyUp = true;
+				                	owdoc.Layout(style, forceTidyUp);
 				                }
 				 			},
 				                    Resource.Command_LayoutStatus,
@@ -384,34 +384,33 @@ namespace RalraTor.OrgChart.Visio.View
 				Int32.TryParse(shapeIdText, out shapeId);
 			}
 
-			string cId;
-			if ((cId = commandId) != null)
+			if (commandId != null)
 			{
-				if (cId == "RalraTor.OrgChart.Visio.Commands.ShowSmartCloneToolDialog")
+				if (commandId == "RalraTor.OrgChart.Visio.Commands.ShowSmartCloneToolDialog")
 				{
 					this.ShowSmartCloneToolDialog();
 					return;
 				}
-				else if (cId == "RalraTor.OrgChart.Visio.Commands.Collapse")
+				else if (commandId == "RalraTor.OrgChart.Visio.Commands.Collapse")
 				{
 					if (shapeId <= 0) return;
 					this.Collapse(shapeId);
 					return;
 				}
-				else if (cId == "RalraTor.OrgChart.Visio.Commands.ExpandOnPage")
+				else if (commandId == "RalraTor.OrgChart.Visio.Commands.ExpandOnPage")
 				{
 					if (shapeId <= 0) return;
 					this.ExpandOnPage(shapeId);
 					return;
 				}
-				else if (cId == "RalraTor.OrgChart.Visio.Commands.ExpandOnNewPage")
+				else if (commandId == "RalraTor.OrgChart.Visio.Commands.ExpandOnNewPage")
 				{
 					if (shapeId <= 0) return;
 					this.ExpandOnNewPage(shapeId);
 					return;
 				}
 	
-				else if (cId == "RalraTor.OrgChart.Visio.Commands.ResetConnectors")
+				else if (commandId == "RalraTor.OrgChart.Visio.Commands.ResetConnectors")
 				{
 					if (this.GetActiveOwDoc == null) return; // the active drawing is no org chart
 					foreach(Shape connector in this.GetActiveOwDoc.ConnectorsToReset)
