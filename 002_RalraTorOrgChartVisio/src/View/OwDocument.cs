@@ -41,7 +41,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         private bool _gridSupported;
 
-        public List<Microsoft.Office.Interop.Visio.Shape> ConnectorsToReset = new List<Microsoft.Office.Interop.Visio.Shape>();
+        public List<Shape> ConnectorsToReset = new List<Shape>();
 
 #endregion
 
@@ -105,7 +105,7 @@ namespace RalraTor.OrgChart.Visio.View
                     {
                         // just look for these cells and see if they're there...
                         Master positionMaster = _visDoc.Masters["Position"];
-                        Microsoft.Office.Interop.Visio.Shape masterShape = positionMaster.Shapes[1];
+                        Shape masterShape = positionMaster.Shapes[1];
                         _gridSupported = masterShape.CellExistsAnywhere("User.owIsGridLeft");
                     }
                     catch
@@ -139,8 +139,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             if (visDoc.get_UserRowExists(OwDocIdentifyingCellName))
             {
-                OwDocument owDoc = new OwDocument(owApp, visDoc);
-                return owDoc;
+                return new OwDocument(owApp, visDoc);
             }
             return null;
         }
@@ -342,7 +341,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             try
             {
-                _visDoc.Application.DoCmd((short)Microsoft.Office.Interop.Visio.VisUICmds.visCmdSaveAsWeb);
+                _visDoc.Application.DoCmd((short)VisUICmds.visCmdSaveAsWeb);
             }
             catch (Exception ex)
             {
@@ -392,8 +391,8 @@ namespace RalraTor.OrgChart.Visio.View
                 shapeIdsToSelect.AddItemsNotContained(root.GetAllShapeIds(true));
             }
 
-            Page shaperPage = _visDoc.Application.ActiveWindow.Page;
-            Selection currentSelection = shaperPage.CreateEmptySelection();
+            Page activePage = _visDoc.Application.ActiveWindow.Page;
+            Selection currentSelection = activePage.CreateEmptySelection();
 
             currentSelection.SelectFromIDs(shapeIdsToSelect);
 
@@ -590,8 +589,7 @@ namespace RalraTor.OrgChart.Visio.View
                         positionShape.ResultIntOrZero("Prop.owDirectReportCt") > 0)
                     {
                         this._visDoc.Application.ActiveWindow.Page = thisPage;
-                        int sid = positionShape.ID;
-                        Page newPage = _expand(sid, true, false);
+                        Page newPage = _expand(positionShape.ID, true, false);
                         _visDoc.Application.ActiveWindow.DeselectAll();
                         if (newPage != null)
                         {
@@ -638,26 +636,25 @@ namespace RalraTor.OrgChart.Visio.View
 
             // determine which shapes to layout
             OwPositionShapes selectedPositions = _visDoc.Application.SelectedPositionShapes(true, true);
-            OwPositionShapes rootShape = null;
+            OwPositionShapes positionsToTidy = null;
         
             Selection currentSelection = _visDoc.Application.ActiveWindow.Selection;
-            Selection selectedShapes = _visDoc.Application.ActiveWindow.Selection;
             
             if (selectedPositions.Count == 0)
             {
                 // there are no shapes selected - just take all of the shapes on the page
-                rootShape = _visDoc.Application.AllPositionShapesOnActivePage();
+                positionsToTidy = _visDoc.Application.AllPositionShapesOnActivePage();
             }
             else
             {
                 // there are some shapes selected - handle root shape finding
-                rootShape = OwPositionShapes.GetAllPositionsInTrees(selectedPositions);
+                positionsToTidy = OwPositionShapes.GetAllPositionsInTrees(selectedPositions);
             }
 
             // only layout once
-            if (rootShape != null && rootShape.Count > 0)
+            if (positionsToTidy != null && positionsToTidy.Count > 0)
             {
-                _tidyUpSelection(rootShape, forceTidyUp);
+                _tidyUpSelection(positionsToTidy, forceTidyUp);
             }
             _visDoc.Application.ActiveWindow.Selection = currentSelection;
         }
@@ -847,7 +844,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
 
             // add in the generated column for reporting level
-            dataFields.Add(new DataField(OwPositionShape.ShapeDataCellNames.LabelFromName(_visDoc, "Prop.owLevel"), -2));
+            dataFields.Add(new DataField(OwPositionShape.ShapeDataCellNames.LabelFromName(_visDoc, "Prop.owLevel"), OwPositionMaster.BuiltInCell_OrgLevelColumnID));
 
             // show user the dialog that configures the mapping
             if (DataMappingForm.GetDataMappingObject(this, dr, dr.Name, dr.DataConnection.FileName, ref dataFields, ref _dataMapping) == DialogResult.OK)
@@ -928,7 +925,7 @@ namespace RalraTor.OrgChart.Visio.View
                     StringWriter display = new StringWriter();
                     display.WriteLine(Resource.DataErrors_MappingFieldsHeader);
                     display.WriteLine(tab + Resource.DataErrors_EmployeeID + tab + _dataMapping.IdField.Name);
-                    if (_dataMapping.MappingType == RalraTor.OrgChart.Visio.Data.DataMapping.enumMappingType.ID)
+                    if (_dataMapping.MappingType == DataMapping.enumMappingType.ID)
                     {
                         display.WriteLine(tab + Resource.DataErrors_SupervisorID + tab + _dataMapping.ReportsToField.Name);
                     }
