@@ -33,7 +33,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             try
             {
-                OwPositionShapes ops = View.OwPositionShapes.GetAllPositionShapesOnPage(_visPg);
+                OwPositionShapes ops = OwPositionShapes.GetAllPositionShapesOnPage(_visPg);
                 foreach (OwPositionShape opsv in ops)
                 {
                     if (opsv.IsLocked)
@@ -140,8 +140,7 @@ namespace RalraTor.OrgChart.Visio.View
             if (retCount > 0 && visShpTopNode  != null && OwPositionShape.IsPositionShape(visShpTopNode))
             {
 
-                OwPositionShape opsvRoot = new OwPositionShape(visShpTopNode);
-                return (opsvRoot);
+                return new OwPositionShape(visShpTopNode);
             }
             return null;
         }
@@ -159,7 +158,6 @@ namespace RalraTor.OrgChart.Visio.View
             // we cannot just use the VIsio API's Page.DropManyLinked method without creating a data recordset because this method 
             // requires us to specify the DataRecordSet Id.
             // It is true that we are calling it with the row id, but we cannot do this without knowing the data recordset to which it belongs.
-            DataMapping dtb = _owDoc.Mapping;
 
             // to make sure we get the correct list of shapes and the Visio shape Ids, even when matching and data are not sequential, 
             // We need to use the node structure to find dataids to drop.
@@ -228,24 +226,24 @@ namespace RalraTor.OrgChart.Visio.View
            visSel.BringToFront();
 
            // set extra data
-           ExtraDataSetter ist = new ExtraDataSetter(visPg, _owDoc);
-           ist.SetExtraData(shapeIDs, droppingDataIds);
+           ExtraDataSetter extraDataSetter = new ExtraDataSetter(visPg, _owDoc);
+           extraDataSetter.SetExtraData(shapeIDs, droppingDataIds);
 
            // this is because I am connecting sources and targets based upon to/from connnect list, which will forget about a dotted line source report
            // basically, i want all reports shown with a dashed line.
            _connectDottedLineReports(visPg, shapeIDs, droppingDataIds, vdr);
            
            //Now set the positiontypes for the new shapes. 
-           String colName = "INDEX(2,Prop.owPositionType.Format)";
+           String positionTypeFormula = "INDEX(2,Prop.owPositionType.Format)";
 
            foreach (Int32 visShpId in shapeIDs)
            {
                Shape shp = visPg.GetShapeByIdSafe(visShpId);
                if (shp != null)
                {
-                   string poso = shp.ResultStrOrNull("Prop.owPositionType");
-                   if (string.IsNullOrEmpty(poso))
-                       shp.Cells["Prop.owPositionType"].FormulaForceU = colName;
+                   string positionType = shp.ResultStrOrNull("Prop.owPositionType");
+                   if (string.IsNullOrEmpty(positionType))
+                       shp.Cells["Prop.owPositionType"].FormulaForceU = positionTypeFormula;
                }
                droppedShapeIds.Add(visShpId);
            }
@@ -285,29 +283,29 @@ namespace RalraTor.OrgChart.Visio.View
                 int shapeId = (int)allShpIds.GetValue(i); 
                 Array obj = vdr.GetRowData((int)allDrIds.GetValue(i));
           
-                string reportsToId = obj.GetValue(dm.IdField.ColumnId-1).ToString();
-                if (!string.IsNullOrEmpty(reportsToId))
+                string positionId = obj.GetValue(dm.IdField.ColumnId-1).ToString();
+                if (!string.IsNullOrEmpty(positionId))
                 {
                     // determine matching records 
                     int[] mr;
                     if (dm.MappingType == DataMapping.enumMappingType.WBS)
-                        mr = vdr.ParentRecords_WBS(reportsToId, dm.IdField.Name);
+                        mr = vdr.ParentRecords_WBS(positionId, dm.IdField.Name);
                     else
-                        mr = vdr.MatchingRecords(reportsToId, dm.ReportsToField.Name);
-                    foreach(int parentId in mr)
+                        mr = vdr.MatchingRecords(positionId, dm.ReportsToField.Name);
+                    foreach(int subordinateId in mr)
                     {  
                         int targetShapeId;    
-                        if (idToShapeIdDictionary.TryGetValue(parentId, out targetShapeId))
+                        if (idToShapeIdDictionary.TryGetValue(subordinateId, out targetShapeId))
                         {
                             bool isAsst = false;
                             
                             // set IsAssitant connector formatting i.e dotted V shaped connector indicating assistant
                             if (!dm.Assistant.IsEmptyDataField)
                             {
-                                var dvs = vdr.GetRowData(parentId);
-                                string fieldNameFromId = dvs.GetValue(dm.Assistant.ColumnId-1).ToString();
-                                string fieldNameToBeCompared = dm.IsAssistantValue;
-                                if (fieldNameFromId.EqualsCurrentCultureIgnoreCase(fieldNameToBeCompared))
+                                var dvs = vdr.GetRowData(subordinateId);
+                                string assistantFieldValue = dvs.GetValue(dm.Assistant.ColumnId-1).ToString();
+                                string isAssistantValue = dm.IsAssistantValue;
+                                if (assistantFieldValue.EqualsCurrentCultureIgnoreCase(isAssistantValue))
                                     isAsst = true;
                             }
 
