@@ -110,8 +110,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             get
             {
-                bool returnVal = ShapeExtensions.ResultBoolOrFalse(_visShp, UserCellNames.IsExpanded);
-                return returnVal;
+                return ShapeExtensions.ResultBoolOrFalse(_visShp, UserCellNames.IsExpanded);
             }
             set
             {
@@ -259,7 +258,7 @@ namespace RalraTor.OrgChart.Visio.View
                 else
                 {
                     //get cell from master
-                    Master PositionMaster = this._visShp.Application.ActiveDocument.Masters[OwPositionShape.OwClassName];
+                    Master PositionMaster = this._visShp.Application.ActiveDocument.Masters[OwClassName];
                     Shape MasterShape = PositionMaster.Shapes[1];
                     CellExtensions.CopyRowToOtherShape(MasterShape, this._visShp, UserCellNames.LayoutStyle, false);
                 }
@@ -300,8 +299,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             get
             {
-                int LevelInt = ShapeExtensions.ResultIntOrZero(this._visShp, "Prop.owLevel");
-                return LevelInt;
+                return ShapeExtensions.ResultIntOrZero(this._visShp, "Prop.owLevel");
             }
         }
 
@@ -496,8 +494,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         public PositionShapeTreeNode GetTree()
         {
-            PositionShapeTreeNode tree = PositionShapeTreeNode.GetTreeFromPositionShape(this, true, Int16.MaxValue);
-            return tree;
+            return PositionShapeTreeNode.GetTreeFromPositionShape(this, true, Int16.MaxValue);
         }
 
         private void _loadPhoto(string filepath, Microsoft.Office.Interop.Visio.VisioUtils.MultiSetter ms, bool leftColumn)
@@ -520,7 +517,7 @@ namespace RalraTor.OrgChart.Visio.View
                 else if (string.IsNullOrEmpty(filepath) == false)
                 {
                     Tools.Tools.TraceMessage(Tools.Tools.enumTraceLevel.Detailed, "Visio.View.OwPositionShape._loadPhoto: using default photo");
-                    imagePath = View.TelroRio.DefaultImageFilePath;
+                    imagePath = TelroRio.DefaultImageFilePath;
                     if (System.IO.File.Exists(imagePath))
                     {
                         hasImage = true;
@@ -624,7 +621,7 @@ namespace RalraTor.OrgChart.Visio.View
         public void RemoveHyperlink()
         {
             HyperlinkBuilder hb = new HyperlinkBuilder();
-            hb.RemoveLink(_visShp, OwPositionShape.HyperlinkName, false);
+            hb.RemoveLink(_visShp, HyperlinkName, false);
         }
 
         private void _removePhoto(Microsoft.Office.Interop.Visio.VisioUtils.MultiSetter ms, List<Shape> shpsToDelete)
@@ -794,8 +791,7 @@ namespace RalraTor.OrgChart.Visio.View
         #region Nested Types - Support
         private string _getFieldShapeAndCellName(int index)
         {
-            string returnVal = FieldRefPrefix + index.ToString("00");
-            return returnVal;
+            return FieldRefPrefix + index.ToString("00");
         }
 
         #endregion Nested Types - Support

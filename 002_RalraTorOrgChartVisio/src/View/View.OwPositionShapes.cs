@@ -80,8 +80,7 @@ namespace RalraTor.OrgChart.Visio.View
             {
                 if (OwPositionShape.IsPositionShape(shp))
                 {
-                    OwPositionShape opshp = new OwPositionShape(shp);
-                    opshps.Add(opshp);
+                    opshps.Add(new OwPositionShape(shp));
                 }
             }
 
@@ -126,8 +125,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (OwPositionShape.IsPositionShape(visShp))
             {
-                OwPositionShape opshp = new OwPositionShape(visShp);
-                opshps.Add(opshp);
+                opshps.Add(new OwPositionShape(visShp));
             }
             return opshps;
         }
@@ -146,8 +144,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (OwPositionShape.IsPositionShape(visShp))
             {
-                OwPositionShape opshp = new OwPositionShape(visShp);
-                return opshp;
+                return new OwPositionShape(visShp);
             }
             return null;
         }
