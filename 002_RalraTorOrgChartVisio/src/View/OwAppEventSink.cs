@@ -4,7 +4,7 @@ using Microsoft.Office.Interop.Visio;
 
 namespace RalraTor.OrgChart.Visio.View
 {
-	[global::System.Runtime.InteropServices.ComVisibleAttribute(true)]
+	[System.Runtime.InteropServices.ComVisible(true)]
 	public class OwAppEventSink : IVisEventProc 
 	{
 		#region [Private Fields...]

@@ -114,7 +114,7 @@ namespace RalraTor.OrgChart.Visio.View {
                 visShp[cellname + ".Label"].FormulaForceU = "";
                 visShp[cellname].FormulaForceU = "";
                 visShp[cellname + ".Invisible"].ResultIU = 1;
-                visShp[cellname + ".Type"].ResultIU = 0; // 0 is text
+                visShp[cellname + ".Type"].ResultIU = (int)VisCellVals.visPropTypeString; // 0 is text
                 return;
             }
 
@@ -123,8 +123,7 @@ namespace RalraTor.OrgChart.Visio.View {
             visShp[cellname + ".Invisible"].ResultIU = 0;
 
             if ((formatFields != null) && (formatFields.Count() > 0)) {
-                string s = "\"" + string.Join(";", formatFields) + "\"";
-                visShp[cellname + ".Format"].FormulaForceU = s;
+                visShp[cellname + ".Format"].FormulaForceU = "\"" + string.Join(";", formatFields) + "\"";
             }
 
             // now let's see what kind of data this field is... numeric fields get the Type set to 2
@@ -137,9 +136,9 @@ namespace RalraTor.OrgChart.Visio.View {
             if ((typ == typeof(double)) ||
                 (typ == typeof(int)) ||
                 (typ == typeof(float))) {
-                visShp[cellname + ".Type"].ResultIU = 2; // 2 is numeric
+                visShp[cellname + ".Type"].ResultIU = (int)VisCellVals.visPropTypeNumber; // 2 is numeric
             } else {
-                visShp[cellname + ".Type"].ResultIU = 0; // a remapped field may have been numeric
+                visShp[cellname + ".Type"].ResultIU = (int)VisCellVals.visPropTypeString; // a remapped field may have been numeric
             }
         }
     }
