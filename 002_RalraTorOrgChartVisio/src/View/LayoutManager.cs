@@ -65,14 +65,14 @@ namespace RalraTor.OrgChart.Visio.View
 
 		#endregion
 		
-		public LayoutBlock(OwPositionShape opKeyShape, bool getDescandantMetrics)
+		public LayoutBlock(OwPositionShape opKeyShape, bool getDescendantMetrics)
 		{
 			_opShp = opKeyShape;			
 			_id = opKeyShape.Shape.ID;
 			_idAssistants = new List<int>();
 			_idDescendants = new List<int>();
 			_initKeyShapeMetrics();
-			if (getDescandantMetrics)
+			if (getDescendantMetrics)
 			{
 				_initBlockMetrics();
 			}
@@ -184,7 +184,7 @@ namespace RalraTor.OrgChart.Visio.View
 			this._moveOutgoingConnector(ConnectionPoints.Right);
 		}
 
-		public void SetIncomingConnectorRoutStyleDefault()
+		public void SetIncomingConnectorRouteStyleDefault()
 		{
 			OwConnection connection = this._getFirstConnectionNotDotted(OwConnection.ConnectionDirection.In);
 			if (connection != null)

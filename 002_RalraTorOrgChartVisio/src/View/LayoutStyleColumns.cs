@@ -13,20 +13,20 @@ namespace RalraTor.OrgChart.Visio.View
         public LayoutShape(OwPositionShape opShape)
         {
             // create the key block
-            KeyShapeBlock = new LayoutBlock(opShape, getDescandantMetrics: false);
+            KeyShapeBlock = new LayoutBlock(opShape, getDescendantMetrics: false);
 
             // create the assistant blocks
             AssistantBlocks = new List<LayoutBlock>();
             foreach (OwPositionShape assistant in opShape.GetAssistants().OrderBy(o => o.SortValue))
             {
-                AssistantBlocks.Add(new LayoutBlock(assistant, getDescandantMetrics: true));
+                AssistantBlocks.Add(new LayoutBlock(assistant, getDescendantMetrics: true));
             }
 
             // create the child blocks
             ChildrenBlocks = new List<LayoutBlock>();
             foreach (OwPositionShape child in opShape.GetChildren(includeAssistants: false).OrderBy(o => o.SortValue))
             {
-                ChildrenBlocks.Add(new LayoutBlock(child, getDescandantMetrics: true));
+                ChildrenBlocks.Add(new LayoutBlock(child, getDescendantMetrics: true));
             }
         }
 
@@ -340,7 +340,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
 
             b.SetOutgoingConnectionPointBottom();
-            b.SetIncomingConnectorRoutStyleDefault();
+            b.SetIncomingConnectorRouteStyleDefault();
         }
     }
 }

@@ -28,7 +28,7 @@ namespace RalraTor.OrgChart.Visio.View
                 {
                     child.SetIncomingConnectionTop();
                     child.SetOutgoingConnectionPointBottom();
-                    child.SetIncomingConnectorRoutStyleDefault();
+                    child.SetIncomingConnectorRouteStyleDefault();
                 }
             }
 

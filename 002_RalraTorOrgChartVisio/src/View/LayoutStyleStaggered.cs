@@ -157,7 +157,7 @@ namespace RalraTor.OrgChart.Visio.View
                     {
                         b.SetIncomingConnectionTop();
                         b.SetOutgoingConnectionPointBottom();
-                        b.SetIncomingConnectorRoutStyleDefault();
+                        b.SetIncomingConnectorRouteStyleDefault();
                     }
 
                     double maxBottom                                = (row2.Count > 0 ? row2 : row1).Min(b => b.KeyAndAsstsBlockBottom)

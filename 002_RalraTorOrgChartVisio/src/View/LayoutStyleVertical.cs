@@ -63,7 +63,7 @@ namespace RalraTor.OrgChart.Visio.View
 
                     blk.SetNewPin(xShp, y);
                     blk.SetOutgoingConnectionPointBottom();
-                    blk.SetIncomingConnectorRoutStyleDefault();
+                    blk.SetIncomingConnectorRouteStyleDefault();
 
                     y                                                  -= blk.BlockBelowPin + settings.ShapeSpaceY * 0.5;
                 }

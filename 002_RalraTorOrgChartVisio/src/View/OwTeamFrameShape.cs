@@ -27,7 +27,7 @@ namespace RalraTor.OrgChart.Visio.View
             _borderMargin                       = borderMargin;
         }
 
-        public void GetPostionShapes()
+        public void GetPositionShapes()
         {
             short therelationship               = (short)Microsoft.Office.Interop.Visio.VisSpatialRelationCodes.visSpatialContain;
             double range                        = 0.0;

@@ -19,7 +19,7 @@ namespace RalraTor.OrgChart.Visio.View
                 if (OwTeamFrameShape.IsTeamFrameShape(visShape))
                 {
                     OwTeamFrameShape frame      = new OwTeamFrameShape(visShape, avenueSize);
-                    frame.GetPostionShapes();
+                    frame.GetPositionShapes();
                     frames.Add(frame);
                 }
             }

@@ -184,11 +184,11 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		#region Ctors
 		/// <summary>
 		/// Builds the key-shape box first, then the whole block, then the key-and-assistants
-		/// offsets; each step reads values the one before it sets. When getDescandantMetrics is
+		/// offsets; each step reads values the one before it sets. When getDescendantMetrics is
 		/// false the assistant and descendant lists stay empty, so HasAssistants and HasChildren
 		/// are false.
 		/// </summary>
-		public LayoutBlock(OwPositionShape opKeyShape, bool getDescandantMetrics) {
+		public LayoutBlock(OwPositionShape opKeyShape, bool getDescendantMetrics) {
 			_opShp = opKeyShape;
 			_id = opKeyShape.Shape.ID;
 			_idAssistants = new List<int>();
@@ -196,7 +196,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 			// Must come before the block metrics, because a block with no descendants copies the
 			// key shape's box unchanged.
 			_initKeyShapeMetrics();
-			if (getDescandantMetrics) {
+			if (getDescendantMetrics) {
 				_initBlockMetrics();
 			} else {
 				_initBlockMetricsForNoDescendants();
@@ -316,7 +316,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		/// <summary>
 		/// Does nothing when the shape has no solid incoming connection.
 		/// </summary>
-		public void SetIncomingConnectorRoutStyleDefault() {
+		public void SetIncomingConnectorRouteStyleDefault() {
 			OwConnection oc = _getFirstConnectionNotDotted(OwConnection.ConnectionDirection.In);
 			if (oc != null) {
 				oc.Connector.SetRouteStyleDefault();

@@ -152,7 +152,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
                }
                block.SetNewPin(xVal, yVal);
                block.SetOutgoingConnectionPointBottom();
-               block.SetIncomingConnectorRoutStyleDefault();
+               block.SetIncomingConnectorRouteStyleDefault();
                yVal -= block.BlockBelowPin + (settings.ShapeSpaceY * 0.5);
             }
          }

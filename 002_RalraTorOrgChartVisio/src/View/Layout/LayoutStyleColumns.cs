@@ -90,7 +90,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				b.SetIncomingConnectionTop();
 			}
 			b.SetOutgoingConnectionPointBottom();
-			b.SetIncomingConnectorRoutStyleDefault();
+			b.SetIncomingConnectorRouteStyleDefault();
 		}
 		#endregion	//Public Methods
 

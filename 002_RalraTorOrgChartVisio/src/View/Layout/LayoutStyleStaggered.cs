@@ -161,7 +161,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
             {
                tb.SetIncomingConnectionTop();
                tb.SetOutgoingConnectionPointBottom();
-               tb.SetIncomingConnectorRoutStyleDefault();
+               tb.SetIncomingConnectorRouteStyleDefault();
             }
 
             // Grandchildren of each child are moved down so their top is one vertical gap below

@@ -32,7 +32,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout
                 if (OwTeamFrameShape.IsTeamFrameShape(vshp))
                 {
                     tshp = new OwTeamFrameShape(vshp, margin);
-                    tshp.GetPostionShapes();
+                    tshp.GetPositionShapes();
                     results.Add(tshp);
                 }
             }
