@@ -43,7 +43,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
         }
 
-        public double GetTallestAssistant
+        public double TallestAssistant
         {
             get
             {
@@ -56,7 +56,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
         }
 
-        public double GetWidestChild
+        public double WidestChild
         {
             get
             {
@@ -69,7 +69,7 @@ namespace RalraTor.OrgChart.Visio.View
             }
         }
 
-        public double GetTallestChild
+        public double TallestChild
         {
             get
             {

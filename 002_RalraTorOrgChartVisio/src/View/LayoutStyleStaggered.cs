@@ -50,7 +50,7 @@ namespace RalraTor.OrgChart.Visio.View
 
                     LayoutBlock prevBlk         = layoutParent.ChildrenBlocks[0];
                     LayoutBlock blk             = layoutParent.ChildrenBlocks[0];
-                    double YRow1                = 0.0;
+                    double yRow                 = 0.0;
                     double yTopRow1             = _yTopOfChildren - row1.Max(b => b.KeyAndAsstsBlockAbovePin);
                     double YRow2                = yTopRow1
                                                   - settings.ShapeSpaceY
@@ -70,19 +70,19 @@ namespace RalraTor.OrgChart.Visio.View
 
                         if (rows == 0)
                         {
-                            YRow1            = yTopRow1;
+                            yRow             = yTopRow1;
                             rows                = 1;
                         }
                         else
                         {
-                            YRow1            = YRow2;
+                            yRow             = YRow2;
                             rows                = 0;
                         }
 
                         if (ix == 0)
                         {
                             xRow1                = blk.BlockLeftOfKeyAndAssts;
-                            blk.SetNewPin(xRow1, YRow1);
+                            blk.SetNewPin(xRow1, yRow);
                         }
                         else if (ix % 2 == 0)
                         {
@@ -94,7 +94,7 @@ namespace RalraTor.OrgChart.Visio.View
                             {
                                 xRow1         = xRow2 + Math.Max(prevBlk.KeyAndAsstsBlockRightOfPin, blk.KeyAndAsstsBlockLeftOfPin) + xGap;
                             }
-                            blk.SetNewPin(xRow1, YRow1);
+                            blk.SetNewPin(xRow1, yRow);
                         }
                         else
                         {
@@ -106,7 +106,7 @@ namespace RalraTor.OrgChart.Visio.View
                             {
                                 xRow2         = xRow1 + Math.Max(prevBlk.KeyAndAsstsBlockRightOfPin, blk.KeyAndAsstsBlockLeftOfPin) + xGap;
                             }
-                            blk.SetNewPin(xRow2, YRow1);
+                            blk.SetNewPin(xRow2, yRow);
                         }
 
                         if (blk.HasChildren)

@@ -67,11 +67,11 @@ namespace RalraTor.OrgChart.Visio.View
 
             selection.SelectFromIDs(_positionIds);
 
-            short relevantLayerMember                                  = (short)Microsoft.Office.Interop.Visio.VisBoundingBoxArgs.visBBoxExtents;
+            short boundingBoxFlags                                     = (short)Microsoft.Office.Interop.Visio.VisBoundingBoxArgs.visBBoxExtents;
 
             double left, bottom, right, top;
 
-            selection.BoundingBox(relevantLayerMember, out left, out bottom, out right, out top);
+            selection.BoundingBox(boundingBoxFlags, out left, out bottom, out right, out top);
 
             _visShp.SetResultIuIfDifferent(Cells_SRC.Width, 
                                            right - left + 2.0 * _borderMargin);

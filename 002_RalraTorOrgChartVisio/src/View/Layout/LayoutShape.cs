@@ -63,7 +63,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
     }
 
     /// <summary>Layout block height needed by tallest assistant block</summary>
-    public double GetTallestAssistant {
+    public double TallestAssistant {
       get {
         // An empty list gives 0 here because Max would throw on it.
         if (this.AssistantBlocks.Count == 0) {
@@ -74,7 +74,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
     }
 
     /// <summary>Layout block width needed by widest child layout block</summary>
-    public double GetWidestChild {
+    public double WidestChild {
       get {
         // With no children the width is 0 rather than an exception from Max.
         if (this.ChildrenBlocks.Count == 0) {
@@ -85,7 +85,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
     }
 
     /// <summary>Layout block height needed by tallest child layout block</summary>
-    public double GetTallestChild {
+    public double TallestChild {
       get {
         // With no children the height is 0 rather than an exception from Max.
         if (this.ChildrenBlocks.Count == 0) {
