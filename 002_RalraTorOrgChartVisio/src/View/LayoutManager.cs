@@ -102,9 +102,7 @@ namespace RalraTor.OrgChart.Visio.View
 			sel.Select(_opShp.Shape);
 			sel.SelectFromIDsAdditive(_idAssistants);
 			sel.SelectFromIDsAdditive(_idDescendants);
-			double x = this.PinX;
-			double y = this.PinY;
-			sel.Move(_deltaX, _deltaY, Type.Missing);
+			sel.Move(_deltaX, _deltaY);
 		}
 		public void SetNewPin(double x, double y)
 		{
@@ -395,7 +393,7 @@ namespace RalraTor.OrgChart.Visio.View
 		{
 			double dx = x - this.CenterX;
 			double dy = y - this.TopY;
-			this._visSel.Move(dx, dy, Type.Missing);
+			this._visSel.Move(dx, dy);
 			this.CenterX += dx;
 			this.TopY += dy;
 		}
@@ -448,7 +446,7 @@ namespace RalraTor.OrgChart.Visio.View
 
 			if (thisDocument.DocumentSheet.get_CellExists(_doAutoLayoutCellName, 0) == 0)
 			{
-				short pos = thisDocument.DocumentSheet.AddNamedRow((short)VisSectionIndices.visSectionUser, _doAutoLayoutRowName, 0);
+				thisDocument.DocumentSheet.AddNamedRow((short)VisSectionIndices.visSectionUser, _doAutoLayoutRowName, 0);
 			}
 
 			thisDocument.DocumentSheet[_doAutoLayoutCellName].Formula = desiredAutoLayout ? "-1" : "0";
@@ -710,7 +708,7 @@ namespace RalraTor.OrgChart.Visio.View
 			{
 				orphans.OrderById(true);
 				double x = 1;
-				double y = (orphans.Max<OwPositionShape>(o => o.Shape.Cell_Height().ResultIU) + this._settings.ShapeSpaceY);
+				double y = (orphans.Max(o => o.Shape.Cell_Height().ResultIU) + this._settings.ShapeSpaceY);
 				foreach (OwPositionShape o in orphans)
 				{
 					LayoutBlock blk = new LayoutBlock(o, false);

@@ -9,14 +9,11 @@ namespace RalraTor.OrgChart.Visio.View
             switch (type)
             {
                 case LayoutStyleTypes.Horizontal:
-                    LayoutStyleHorizontal lsHorizontal = new LayoutStyleHorizontal();
-                    return lsHorizontal;
+                    return new LayoutStyleHorizontal();
                 case LayoutStyleTypes.Staggered:
-                    LayoutStyleStaggered lsStaggered = new LayoutStyleStaggered();
-                    return lsStaggered;
+                    return new LayoutStyleStaggered();
                 case LayoutStyleTypes.CompactListSimple:
-                    LayoutStyleCompactListSimple lsCompactListSimple = new LayoutStyleCompactListSimple();
-                    return lsCompactListSimple;
+                    return new LayoutStyleCompactListSimple();
                 case LayoutStyleTypes.Columns_2:
                     return new LayoutStyleColumns() { ColumnCt = 2 };
                 case LayoutStyleTypes.Columns_4:
@@ -28,8 +25,7 @@ namespace RalraTor.OrgChart.Visio.View
                 case LayoutStyleTypes.VerticalRight:
                     return new LayoutStyleVertical() { ShapesToRight = true };
                 default:
-                    LayoutStyleHorizontal ls = new LayoutStyleHorizontal();
-                    return ls;
+                    return new LayoutStyleHorizontal();
             }
         }
 
@@ -101,8 +97,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (localStr == LayoutStyleTypes.Horizontal.ToString())
             {
-                LayoutStyleHorizontal h = new LayoutStyleHorizontal();
-                return h;
+                return new LayoutStyleHorizontal();
             }
 
             if (localStr == LayoutStyleTypes.Columns_2.ToString())
@@ -122,8 +117,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (localStr == LayoutStyleTypes.CompactListSimple.ToString())
             {
-                LayoutStyleCompactListSimple cl = new LayoutStyleCompactListSimple();
-                return cl;
+                return new LayoutStyleCompactListSimple();
             }
 
             if (localStr == LayoutStyleTypes.VerticalLeft.ToString())
@@ -138,8 +132,7 @@ namespace RalraTor.OrgChart.Visio.View
 
             if (localStr == LayoutStyleTypes.Staggered.ToString())
             {
-                LayoutStyleStaggered st = new LayoutStyleStaggered();
-                return st;
+                return new LayoutStyleStaggered();
             }
 
             return new LayoutStyleHorizontal();
