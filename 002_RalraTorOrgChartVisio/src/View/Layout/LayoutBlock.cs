@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Office.Interop.Visio;
 using Microsoft.Office.Interop.Visio.VisioUtils;
 using RalraTor.OrgChart.Visio.Extensions;
+using RalraTor.OrgChart.Visio.ShapeSheetWrapper;
 
 namespace RalraTor.OrgChart.Visio.View.Layout {
 	/// <summary>
@@ -392,7 +393,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				this.Top = this.PinY;
 				this.Bottom = this.PinY - this.Height;
 			} else {
-				short flgs = 65;
+				short flgs = (short)ShapeVertices.VisBoundingExtents;
 				double left, bottom, right, top;
 				shp.BoundingBox(flgs, out left, out bottom, out right, out top);
 				this.Width = Math.Abs(right - left);
@@ -430,7 +431,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		}
 
 		private void _setBoundsFromSelection(Selection sel, LayoutBlock blk) {
-			short flags = 65;
+			short flags = (short)ShapeVertices.VisBoundingExtents;
 			double left, bottom, right, top;
 			sel.BoundingBox(flags, out left, out bottom, out right, out top);
 			blk.BlockWidth = right - left;
@@ -462,7 +463,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				Selection keyAndAssts = _opShp.Shape.ContainingPage.CreateEmptySelection();
 				keyAndAssts.SelectFromIDs(_idAssistants);
 				keyAndAssts.Select(_opShp.Shape);
-				short flags = 65;
+				short flags = (short)ShapeVertices.VisBoundingExtents;
 				double left, bottom, right, top;
 				keyAndAssts.BoundingBox(flags, out left, out bottom, out right, out top);
 				_dx_KeyAndAsstsBlockFromKeyLeft = (left - Left);

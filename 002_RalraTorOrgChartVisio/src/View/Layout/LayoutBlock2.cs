@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio.Extensions;
+using RalraTor.OrgChart.Visio.ShapeSheetWrapper;
 
 namespace RalraTor.OrgChart.Visio.View.Layout {
   /// <summary>
@@ -28,7 +29,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
       // The whole descendant tree under the top shape is selected, so moving this block moves
       // every shape below it.
       PositionShapeTreeNode pstn = PositionShapeTreeNode.GetTreeFromPositionShape(topOpShape, true,
-        32767);
+        short.MaxValue);
       
       this._visSel.SelectFromIDs(pstn.GetAllShapeIds(true));
       
@@ -68,7 +69,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 
 
     private void _calculateBounds() {
-      short boundingBoxOption = 65;
+      short boundingBoxOption = (short)ShapeVertices.VisBoundingExtents;
 
       double left = 0;
       double bottom = 0;

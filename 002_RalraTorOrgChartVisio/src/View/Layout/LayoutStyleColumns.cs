@@ -43,7 +43,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 			parent.LayoutStyleObject = this;
 			// Keeps the column count from exceeding the number of children, so a position with one
 			// child gets a single column.
-			short cols = (short)Math.Min((int)this.ColumnCt, parent.GetChildren(false).Count);
+			short cols = (short)Math.Min(this.ColumnCt, parent.GetChildren(false).Count);
 			// block the assistants out ... no changes are made to the assistants
 			_layoutAssistants(lineShape, settings, true);
 			BlockMatrix bm = new BlockMatrix(lineShape.ChildrenBlocks, cols);
