@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Office.Interop.Visio;
 using Microsoft.Office.Interop.Visio.VisioUtils;
 using RalraTor.OrgChart.Visio.Extensions;
+using RalraTor.OrgChart.Visio.ShapeSheetWrapper;
 
 namespace RalraTor.OrgChart.Visio.View.Layout {
 	/// <summary>
@@ -184,11 +185,11 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		#region Ctors
 		/// <summary>
 		/// Builds the key-shape box first, then the whole block, then the key-and-assistants
-		/// offsets; each step reads values the one before it sets. When getDescandantMetrics is
+		/// offsets; each step reads values the one before it sets. When getDescendantMetrics is
 		/// false the assistant and descendant lists stay empty, so HasAssistants and HasChildren
 		/// are false.
 		/// </summary>
-		public LayoutBlock(OwPositionShape opKeyShape, bool getDescandantMetrics) {
+		public LayoutBlock(OwPositionShape opKeyShape, bool getDescendantMetrics) {
 			_opShp = opKeyShape;
 			_id = opKeyShape.Shape.ID;
 			_idAssistants = new List<int>();
@@ -196,7 +197,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 			// Must come before the block metrics, because a block with no descendants copies the
 			// key shape's box unchanged.
 			_initKeyShapeMetrics();
-			if (getDescandantMetrics) {
+			if (getDescendantMetrics) {
 				_initBlockMetrics();
 			} else {
 				_initBlockMetricsForNoDescendants();
@@ -316,7 +317,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		/// <summary>
 		/// Does nothing when the shape has no solid incoming connection.
 		/// </summary>
-		public void SetIncomingConnectorRoutStyleDefault() {
+		public void SetIncomingConnectorRouteStyleDefault() {
 			OwConnection oc = _getFirstConnectionNotDotted(OwConnection.ConnectionDirection.In);
 			if (oc != null) {
 				oc.Connector.SetRouteStyleDefault();
@@ -392,7 +393,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				this.Top = this.PinY;
 				this.Bottom = this.PinY - this.Height;
 			} else {
-				short flgs = 65;
+				short flgs = (short)ShapeVertices.VisBoundingExtents;
 				double left, bottom, right, top;
 				shp.BoundingBox(flgs, out left, out bottom, out right, out top);
 				this.Width = Math.Abs(right - left);
@@ -430,7 +431,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		}
 
 		private void _setBoundsFromSelection(Selection sel, LayoutBlock blk) {
-			short flags = 65;
+			short flags = (short)ShapeVertices.VisBoundingExtents;
 			double left, bottom, right, top;
 			sel.BoundingBox(flags, out left, out bottom, out right, out top);
 			blk.BlockWidth = right - left;
@@ -462,7 +463,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				Selection keyAndAssts = _opShp.Shape.ContainingPage.CreateEmptySelection();
 				keyAndAssts.SelectFromIDs(_idAssistants);
 				keyAndAssts.Select(_opShp.Shape);
-				short flags = 65;
+				short flags = (short)ShapeVertices.VisBoundingExtents;
 				double left, bottom, right, top;
 				keyAndAssts.BoundingBox(flags, out left, out bottom, out right, out top);
 				_dx_KeyAndAsstsBlockFromKeyLeft = (left - Left);
