@@ -56,7 +56,6 @@ namespace RalraTor.OrgChart.Visio.View
 
             _markUnlinkedShapesForDeletion();
             _getAllShapes();
-            _getAllShapes();
             _addMissingShapes();
             _setExtraData();
 
@@ -109,7 +108,7 @@ namespace RalraTor.OrgChart.Visio.View
                     {
                         foreach (DataTreeNode childNode in dataNode.Children)
                         {
-                            if (!_isDataRecordsetLinkedToShape(childNode.DataRowId))
+                            if (!_isDataRowLinkedToShape(childNode.DataRowId))
                             {
                                 missingNodes.Add(new Tuple<DataTreeNode, PositionShapeTreeNode, DataTreeNode>(dataNode, posNode, childNode));
                             }
@@ -278,8 +277,6 @@ namespace RalraTor.OrgChart.Visio.View
             {
                 if (OwPositionShape.IsPositionShape(shp))
                 {
-                    new OwPositionShape(shp);
-
                     Array drsIds;
                     shp.GetLinkedDataRecordsetIDs(out drsIds);
                     bool bUnlinked = true;
@@ -333,13 +330,13 @@ namespace RalraTor.OrgChart.Visio.View
             return null;
         } // end _getPositionById()
 
-        private bool _isDataRecordsetLinkedToShape(int drsId)
+        private bool _isDataRowLinkedToShape(int dataRowId)
         {
             Array shapeIds = null;
-            _visPg.GetShapesLinkedToDataRow(_datarecordsetId, drsId, out shapeIds);
+            _visPg.GetShapesLinkedToDataRow(_datarecordsetId, dataRowId, out shapeIds);
             if (shapeIds == null) { return false; }
             return shapeIds.Length > 0;
-        } // end _isDataRecordsetLinkedToShape()
+        } // end _isDataRowLinkedToShape()
 
         private PositionShapeTreeNode _getPosShapeTreeNodeByShapeId(List<PositionShapeTreeNode> pagetree, int idShp)
         {
