@@ -339,7 +339,7 @@ namespace RalraTor.OrgChart.Visio.View
             {
                 if (item.OrgId.EqualsCurrentCultureIgnoreCase(pos.OrgId))
                 {
-                    item.AdddId(pos.Shape.ID);
+                    item.AddId(pos.Shape.ID);
                     return;
                 }
             }
@@ -371,7 +371,7 @@ namespace RalraTor.OrgChart.Visio.View
             this.ShapeIds = new List<int>() { pos.Shape.ID };
         }
 
-        internal void AdddId(int id)
+        internal void AddId(int id)
         {
             this.ShapeIds.Add(id);
         }

@@ -85,7 +85,7 @@ namespace RalraTor.OrgChart.Visio.View
                 if (!rpage.IgnorePage)
                 {
                     _reportString += "\n" + Resource.Dialog_RefreshReport_PageLabel + rpage.PageName + "\n----------\n";
-                    _reportString += rpage.GetStatsTest();
+                    _reportString += rpage.GetStatsText();
                     _reportString += "\n";
                 }
             }

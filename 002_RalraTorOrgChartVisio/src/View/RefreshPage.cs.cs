@@ -175,7 +175,7 @@ namespace RalraTor.OrgChart.Visio.View
             _doUpdates();
         }
 
-        public string GetStatsTest()
+        public string GetStatsText()
         {
             string stats = Resource.Dialog_RefreshReport_PositionsDeleted + _deletes.Count;
 

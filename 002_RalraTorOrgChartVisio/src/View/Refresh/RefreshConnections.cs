@@ -369,7 +369,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
             // new entry.
             if (item.OrgId.EqualsCurrentCultureIgnoreCase(pos.OrgId))
             {
-               item.AdddId(pos.Shape.ID);
+               item.AddId(pos.Shape.ID);
                return;
             }
          }
@@ -401,7 +401,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
          ShapeIds = new List<int> { pos.Shape.ID };
       }
 
-      internal void AdddId(int id)
+      internal void AddId(int id)
       {
          ShapeIds.Add(id);
       }

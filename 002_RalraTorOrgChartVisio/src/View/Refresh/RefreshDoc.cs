@@ -56,7 +56,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
                 if (!rp.IgnorePage)
                 {
                     results += "\nPage: " + rp.PageName + "\n----------\n";
-                    results += rp.GetStatsTest();
+                    results += rp.GetStatsText();
                     results += "\n";
                 }
             }

@@ -139,7 +139,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
         /// Builds the per page text for the refresh report; a deleted name is shown in brackets
         /// only when it differs from the org id.
         /// </summary>
-        public string GetStatsTest()
+        public string GetStatsText()
         {
             string results = "Positions deleted: " + _deletes.Count;
             string temp = string.Empty;
