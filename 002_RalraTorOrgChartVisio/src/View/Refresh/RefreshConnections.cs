@@ -18,7 +18,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
    {
       #region Fields
 
-      Microsoft.Office.Interop.Visio.Page _visPg;
+      Page _visPg;
       RefreshPositions _allPositions;
       OwConnectorShapes _allConns;
       OwConnectorShapes _incorrectConns;
@@ -40,7 +40,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
 
       #region Methods
 
-      public RefreshConnections(Microsoft.Office.Interop.Visio.Page visPg)
+      public RefreshConnections(Page visPg)
       {
          _visPg = visPg;
          _newOrModifiedConns = new ConnectorDefinitions2();
@@ -91,7 +91,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
             }
             // All leftover connectors are deleted together through one selection built from their
             // shape ids.
-            Microsoft.Office.Interop.Visio.Selection connectionsToDelete = _visPg.CreateEmptySelection();
+            Selection connectionsToDelete = _visPg.CreateEmptySelection();
             connectionsToDelete.SelectFromIDs(shapeIds);
             connectionsToDelete.Delete();
          }
@@ -102,7 +102,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
 
       private void _fixConnector(ConnectorDefinition2 errantConn)
       {
-         Microsoft.Office.Interop.Visio.Shape visConn;
+         Shape visConn;
          OwConnectorShape conn;
          if (errantConn.Connector == null)
          {
@@ -152,18 +152,18 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
                {
                   // Picks a shape of the superior position not yet linked to this subordinate;
                   // null when every such shape already is.
-                  var superiorShapeId = _getSuperior(rpSuperior, pos.OrgId, pos.Shape.ID);
-                  if (superiorShapeId != null)
+                  var opSuperior = _getSuperior(rpSuperior, pos.OrgId, pos.Shape.ID);
+                  if (opSuperior != null)
                   {
-                     ConnectorDefinition2 conn = new ConnectorDefinition2(
-                        superiorShapeId.Shape.ID, pos.Shape.ID, item.NotDashed);
-                     OwConnectorShape reuseableIncorrectConn = _findConnectorForReuse(superiorShapeId.Shape.ID, pos.Shape.ID);
-                     conn.Connector = reuseableIncorrectConn; // could be null
+                     ConnectorDefinition2 conndef2 = new ConnectorDefinition2(
+                        opSuperior.Shape.ID, pos.Shape.ID, item.NotDashed);
+                     OwConnectorShape reuseableIncorrectConn = _findConnectorForReuse(opSuperior.Shape.ID, pos.Shape.ID);
+                     conndef2.Connector = reuseableIncorrectConn; // could be null
                      if (reuseableIncorrectConn != null)
                      {
                         _incorrectConns.Remove(reuseableIncorrectConn);
                      }
-                     _newOrModifiedConns.Add(conn);
+                     _newOrModifiedConns.Add(conndef2);
                   }
                }
             }
