@@ -60,13 +60,13 @@ namespace RalraTor.OrgChart.Visio.View
             _findUnlinkedShapes();
             _findTopLevelReplacements();
 
-            foreach (OwPositionShape oppshp in _allPositions)
+            foreach (OwPositionShape pshp in _allPositions)
             {
-                _checkChildren(oppshp);
+                _checkChildren(pshp);
             }
 
-            List<OwPositionShape> list = _deletes.Values.ToList();
-            foreach (OwPositionShape opshp in list)
+            List<OwPositionShape> toDelete = _deletes.Values.ToList();
+            foreach (OwPositionShape opshp in toDelete)
             {
                 if (_isLinked(opshp))
                 {
@@ -448,12 +448,12 @@ namespace RalraTor.OrgChart.Visio.View
         private void _findTopLevelReplacements()
         {
             List<int> selected = new List<int>();
-            foreach (OwPositionShape oplshp in _deletes.Values)
+            foreach (OwPositionShape posDelete in _deletes.Values)
             {
-                if (oplshp == null || oplshp.GetSuperior() != null)
+                if (posDelete == null || posDelete.GetSuperior() != null)
                     continue;
 
-                RelinkShape shape = _findTopLevelReplacement(oplshp);
+                RelinkShape shape = _findTopLevelReplacement(posDelete);
                 if (shape != null)
                 {
                     _relinks.Add(shape);
@@ -506,8 +506,7 @@ namespace RalraTor.OrgChart.Visio.View
             {
                 if (!_relinks.Any(r => r.DataNode == pair.Key))
                 {
-                    RelinkShape shape = new RelinkShape(pair.Key, opshp);
-                    return shape;
+                    return new RelinkShape(pair.Key, opshp);
                 }
             }
 

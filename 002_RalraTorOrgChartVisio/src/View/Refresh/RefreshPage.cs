@@ -306,11 +306,11 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
         {
             DataTreeNode nd = item.MissingNode;
             OwPositionShape pshp = item.ParentShape;
-            OwPositionShapes pstemp = pshp.GetChildren(true);
+            OwPositionShapes children = pshp.GetChildren(true);
             Shape vshpDrop = null;
-            if (pstemp.Count > 0)
+            if (children.Count > 0)
             {
-                vshpDrop = pstemp[0].Shape;
+                vshpDrop = children[0].Shape;
             }
             else
             {
@@ -453,13 +453,13 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
                 return null;
             }
             List<DataTreeNode> dataChildren = new List<DataTreeNode>();
-            DataTreeNode ndtemp;
+            DataTreeNode childDataNode;
             foreach (OwPositionShape child in posChildren)
             {
-                ndtemp = _datatree.GetNodeById(child.OrgId);
-                if (ndtemp != null)
+                childDataNode = _datatree.GetNodeById(child.OrgId);
+                if (childDataNode != null)
                 {
-                    dataChildren.Add(ndtemp);
+                    dataChildren.Add(childDataNode);
                 }
             }
 
