@@ -75,22 +75,22 @@ namespace RalraTor.OrgChart.Visio.View
 
         public void AddReportToPage()
         {
-            DateTime dtNow = System.DateTime.Now;
+            DateTime dtNow = DateTime.Now;
             RefreshReport refReport = new RefreshReport(_visDoc);
 
-            string _reportString = string.Format(Resource.Dialog_RefreshReport_Header, dtNow.ToString("yyyy.MM.dd"), dtNow.ToString("HH:mm:ss")) + "\n";
+            string reportString = string.Format(Resource.Dialog_RefreshReport_Header, dtNow.ToString("yyyy.MM.dd"), dtNow.ToString("HH:mm:ss")) + "\n";
 
             foreach (RefreshPage rpage in _refpgs)
             {
                 if (!rpage.IgnorePage)
                 {
-                    _reportString += "\n" + Resource.Dialog_RefreshReport_PageLabel + rpage.PageName + "\n----------\n";
-                    _reportString += rpage.GetStatsText();
-                    _reportString += "\n";
+                    reportString += "\n" + Resource.Dialog_RefreshReport_PageLabel + rpage.PageName + "\n----------\n";
+                    reportString += rpage.GetStatsText();
+                    reportString += "\n";
                 }
             }
 
-            refReport.AddReport(_reportString);
+            refReport.AddReport(reportString);
         }
     }
 }
