@@ -148,14 +148,14 @@ namespace RalraTor.OrgChart.Visio.View
 
         private OwPositionShape _getPositionAtEnd(VisFromParts part)
         {
-            var connectorShape = this._getShapeAtEnd(part);
-            if (connectorShape == null)
+            var shapeAtEnd = this._getShapeAtEnd(part);
+            if (shapeAtEnd == null)
             {//one of the links is missing
                 return null;
             }
-            if (OwPositionShape.IsPositionShape(connectorShape))
+            if (OwPositionShape.IsPositionShape(shapeAtEnd))
             {//which shouldn't be nessesary to test, just in case
-                return new OwPositionShape(connectorShape);
+                return new OwPositionShape(shapeAtEnd);
             }
             return null;
         }
@@ -245,15 +245,15 @@ namespace RalraTor.OrgChart.Visio.View
             this._visShp.Cell_EndX().FormulaForceU = frmTo;
             this._visShp.Cell_EndY().FormulaForceU = frmTo;
         }
-        /// <param name="idTo">Should be already converted to real id from key, if necessary.</param>
-        public void MoveBeginGluePoint(int idTo, ConnectionPoints connPt)
+        /// <param name="idFrom">Should be already converted to real id from key, if necessary.</param>
+        public void MoveBeginGluePoint(int idFrom, ConnectionPoints connPt)
         {
-            string glueTo = OwPositionShape.ConnectionPointName(connPt);
-            string frmTo = "PAR(PNT(Sheet.[IDFROM]!Connections.[CPNAME].X,Sheet.[IDFROM]!Connections.[CPNAME].Y))";
-            frmTo = frmTo.Replace("[IDFROM]", idTo.ToString());
-            frmTo = frmTo.Replace("[CPNAME]", glueTo);
-            this._visShp.Cell_BeginX().FormulaForceU = frmTo;
-            this._visShp.Cell_BeginY().FormulaForceU = frmTo;
+            string glueFrom = OwPositionShape.ConnectionPointName(connPt);
+            string frmFrm = "PAR(PNT(Sheet.[IDFROM]!Connections.[CPNAME].X,Sheet.[IDFROM]!Connections.[CPNAME].Y))";
+            frmFrm = frmFrm.Replace("[IDFROM]", idFrom.ToString());
+            frmFrm = frmFrm.Replace("[CPNAME]", glueFrom);
+            this._visShp.Cell_BeginX().FormulaForceU = frmFrm;
+            this._visShp.Cell_BeginY().FormulaForceU = frmFrm;
         }
 
         public void SetRouteStyleDefault()

@@ -7,18 +7,18 @@ namespace RalraTor.OrgChart.Visio.View
 	{
 		public static OwConnectorShapes GetAllConnectorShapesOnPage(Page visPage)
 		{
-			OwConnectorShapes ownerConnectorShapes = new OwConnectorShapes();
+			OwConnectorShapes connectorShapes = new OwConnectorShapes();
 			
 			//  We need all page-level data shapes.
-			foreach(Shape connectorShape in visPage.Shapes)
+			foreach(Shape visShape in visPage.Shapes)
 			{
-				if (RalraTor.OrgChart.Visio.View.OwConnectorShape.IsOwConnectorShape(connectorShape))
+				if (OwConnectorShape.IsOwConnectorShape(visShape))
 				{
-					ownerConnectorShapes.Add(new RalraTor.OrgChart.Visio.View.OwConnectorShape(connectorShape));
+					connectorShapes.Add(new OwConnectorShape(visShape));
 				}
 			}
 
-			return ownerConnectorShapes;
+			return connectorShapes;
 		}
 		
 		public OwConnectorShapes GetDuplicateConnectors()
