@@ -95,13 +95,13 @@ namespace RalraTor.OrgChart.Visio.View
             lnk.Address = address;
             // Column 0 of the row is the description cell, written with FormulaForceU so it is set
             // even if the cell is guarded.
-            if (!String.IsNullOrEmpty(descriptionFormula)) shp.get_CellsSRC(Sec_Hlink, lnk.Row, 0).FormulaForceU = descriptionFormula;
+            if (!String.IsNullOrEmpty(descriptionFormula)) shp.get_CellsSRC(Sec_Hlink, lnk.Row, (short)Visio.VisCellIndices.visHLinkDescription).FormulaForceU = descriptionFormula;
             lnk.ExtraInfo = zoom;
             lnk.IsDefaultLink = 1; //if there are links in the shape, open the one with this attribute
             // Column 2 holds the sub-address formula and column 8 the invalid flag, which is
             // cleared here so a row that RemoveLink marked invalid becomes live again.
-            shp.get_CellsSRC(Sec_Hlink, lnk.Row, 2).FormulaForceU = subaddressFormula;
-            shp.get_CellsSRC(Sec_Hlink, lnk.Row, 8).ResultIU = 0;
+            shp.get_CellsSRC(Sec_Hlink, lnk.Row, (short)Visio.VisCellIndices.visHLinkSubAddress).FormulaForceU = subaddressFormula;
+            shp.get_CellsSRC(Sec_Hlink, lnk.Row, (short)Visio.VisCellIndices.visHLinkInvalid).ResultIU = 0;
 
             // Double-clicking the shape runs HYPERLINK with an empty address, the link's
             // sub-address and its ExtraInfo zoom, so the jump lands on the target shape at 75
@@ -115,7 +115,7 @@ namespace RalraTor.OrgChart.Visio.View
             // link loses it, so IsReturnLink keeps matching the shape's current role.
             if (isReturnLink)
             {
-                var cell = shp.getOrAddUserRow(HyperlinkBuilder.IsReturnLinkRowname);
+                shp.getOrAddUserRow(IsReturnLinkRowname);
             }
             else _deleteReturnLinkUserRow(shp);
         }
@@ -159,7 +159,7 @@ namespace RalraTor.OrgChart.Visio.View
                 lnk.ExtraInfo = String.Empty;
 
                 // Setting the invalid flag in column 8 to 1 keeps the row but marks it unusable.
-                shp.get_CellsSRC(Sec_Hlink, lnk.Row, 8).ResultIU = 1;
+                shp.get_CellsSRC(Sec_Hlink, lnk.Row, (short)Visio.VisCellIndices.visHLinkInvalid).ResultIU = 1;
 
                 var formula = shp["EventDblClick"].Formula;
 
@@ -174,9 +174,9 @@ namespace RalraTor.OrgChart.Visio.View
         private void _deleteReturnLinkUserRow(Visio.Shape shp)
         {
             //** Delete our User-defined cell owLinkIsReturn if it exists
-            if (shp.get_CellExistsAnywhereU(HyperlinkBuilder.IsReturnLinkCellname))
+            if (shp.get_CellExistsAnywhereU(IsReturnLinkCellname))
             {
-                var cell = shp[HyperlinkBuilder.IsReturnLinkCellname];
+                var cell = shp[IsReturnLinkCellname];
                 shp.DeleteRow(cell.Section, cell.Row);
             }
         }
