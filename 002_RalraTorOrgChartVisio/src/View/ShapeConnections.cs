@@ -17,16 +17,14 @@ namespace RalraTor.OrgChart.Visio.View
         private OwPositionShape _opshp = null;
         public static OwConnections GetConnections(Shape visShp)
         {
-            if (!OwPositionShape.IsPositionShape(visShp)) { return null; };
+            if (!OwPositionShape.IsPositionShape(visShp)) { return null; }
 
             var opShp = new OwPositionShape(visShp);
-            var retVal = new OwConnections(opShp);
-            return retVal;
+            return new OwConnections(opShp);
         }
         public static OwConnections GetConnections(OwPositionShape opshp)
         {
-            var retVal = new OwConnections(opshp);
-            return retVal;
+            return new OwConnections(opshp);
         }
         //similar to above
         public static OwConnections GetConnections(OwPositionShape pos, bool getInbound, bool getOutbound)
@@ -132,7 +130,7 @@ namespace RalraTor.OrgChart.Visio.View
         private void _setConnectionInfo(OwPositionShape opFromPosShape, OwConnectorShape ocConnShape)
         {
             this.Connector = ocConnShape;
-            this.Direction = OwConnection.ConnectionDirection.Unknown;
+            this.Direction = ConnectionDirection.Unknown;
             this.PositionAtOtherEnd = null;
 
             foreach (Connect cn in ocConnShape.Shape.Connects)
@@ -147,11 +145,11 @@ namespace RalraTor.OrgChart.Visio.View
                 {
                     if (cn.FromPart == (short) VisFromParts.visBegin)//line starts at position = outgoing connection for the position
                     {
-                        this.Direction = OwConnection.ConnectionDirection.Out;
+                        this.Direction = ConnectionDirection.Out;
                     }
                     else if (cn.FromPart == (short) VisFromParts.visEnd)//which means an end attaches to position
                     {
-                        this.Direction = OwConnection.ConnectionDirection.In;
+                        this.Direction = ConnectionDirection.In;
                     }
                 }
             }
