@@ -42,8 +42,8 @@ namespace RalraTor.OrgChart.Visio.View {
             // first build a list of the original shape IDs in case the IDs change 
             // as a result of collapsing shapes
             List<int> origShapeIds = new List<int>();
-            foreach (var tmpOps1 in _selectedOpShapes) {
-                origShapeIds.Add(tmpOps1.Shape.ID);
+            foreach (var selectedOps in _selectedOpShapes) {
+                origShapeIds.Add(selectedOps.Shape.ID);
             }
             // now create a collection to hold each of the collapsing node shapes
             var ops = new OwPositionShapes();
@@ -58,7 +58,7 @@ namespace RalraTor.OrgChart.Visio.View {
             Predicate<OwPositionShape> filter = (o2) => { return o2.HasPagelink; };
             // now process them in order of their org levels
             foreach (var o in ops.OrderBy(ow => ow.OrgLevel)) {
-                var root = PositionShapeTreeNode.GetTreeFromPositionShape(o, true, 32767);
+                var root = PositionShapeTreeNode.GetTreeFromPositionShape(o, true, short.MaxValue);
                 // Walk the tree to obtain all shape IDs
                 shapeIds.AddItemsNotContained(root.GetAllShapeIds(false));
                 // walk the tree here so you can get to each page name to delete

@@ -95,7 +95,7 @@ namespace RalraTor.OrgChart.Visio.View
             Visio.Selection visSel = _visSelExisting.ContainingPage.CreateEmptySelection();
             if (_scope.ScopeType == SelectionScope.ScopeTypes.SelectedShape)
             {
-                Visio.Shape shp = _visSelExisting[1] as Visio.Shape;
+                Visio.Shape shp = _visSelExisting[1];
                 if (this._isTrue(shp, _scope.Condition))
                 {
                     visSel.Select(shp);
@@ -116,10 +116,10 @@ namespace RalraTor.OrgChart.Visio.View
             // CONDITION: shape is selected
             // get the complete og tree
 
-            Visio.Shape rootShape = _visSelExisting[1] as Visio.Shape;
+            Visio.Shape rootShape = _visSelExisting[1];
             
             ShapeTree opTree = new ShapeTree();
-            Visio.Selection treeSel = opTree.GetTreeSelection(rootShape, true, 32767);
+            Visio.Selection treeSel = opTree.GetTreeSelection(rootShape, true, short.MaxValue);
             Visio.Selection visSel = _visSelExisting.ContainingPage.CreateEmptySelection();
             
             foreach (Visio.Shape shp in treeSel)

@@ -31,9 +31,9 @@ namespace RalraTor.OrgChart.Visio.View
                 }
             }
             var retVal = new List<ShapeTreeNode>();
-            foreach (Shape childShape in topShapes)
+            foreach (Shape topShape in topShapes)
             {
-                var node = ShapeTreeNode.GetShapeTreeFromShape(childShape, -1, _rejectDottedLinesFilter, true, short.MaxValue);
+                var node = ShapeTreeNode.GetShapeTreeFromShape(topShape, -1, _rejectDottedLinesFilter, true, short.MaxValue);
                 retVal.Add(node);
             }
             return retVal;
@@ -49,8 +49,7 @@ namespace RalraTor.OrgChart.Visio.View
         }
         public Selection GetTreeSelection(Shape visShp, bool includeTop, short levelsToSelect)
         {
-            var sel = this._getDescendantTree(visShp, includeTop, levelsToSelect);
-            return sel;
+            return this._getDescendantTree(visShp, includeTop, levelsToSelect);
         }
         internal void DeleteTree(Shape visShp)
         {

@@ -23,8 +23,7 @@ namespace RalraTor.OrgChart.Visio.View
         {
             if (idParent > 0)
             {
-                var rejSh = rejectShapeFilter.Invoke(visShp, idParent);
-                if (rejSh)
+                if (rejectShapeFilter.Invoke(visShp, idParent))
                 {
                     return null;//the shape doesn't fit the selection filter
                 }
@@ -119,18 +118,18 @@ namespace RalraTor.OrgChart.Visio.View
 
             var q = new Queue<ShapeTreeNode>();
             var dirFlags = VisConnectedShapesFlags.visConnectedShapesOutgoingNodes;
-            var ids1 = visShpTop.ConnectedShapes(dirFlags, _categoryFilter); //Get IDs only by default
+            var topChildIds = visShpTop.ConnectedShapes(dirFlags, _categoryFilter); //Get IDs only by default
             
-            foreach (int cid in ids1)
+            foreach (int cid in topChildIds)
             {
                 Shape shp = allShps.get_ItemFromID(cid);
                 if (_rejectShapeFilter.Invoke(shp, visShpTop.ID))
                     continue;
                 if (!ids.Contains(cid))
                 {
-                    var n1 = this.AddChild(cid);
-                    n1.RelativeLevel = 1;
-                    q.Enqueue(n1);
+                    var child = this.AddChild(cid);
+                    child.RelativeLevel = 1;
+                    q.Enqueue(child);
                     ids.Add(cid);
                 }
             }
@@ -142,20 +141,20 @@ namespace RalraTor.OrgChart.Visio.View
                 Shape sh = visPage.GetShapeByIdSafe(nd.ShapeID);
                 if (sh == null)
                     continue;
-                var ids2 = sh.ConnectedShapes(dirFlags, _categoryFilter);
-                if (ids2.Length == 0)
+                var childIds = sh.ConnectedShapes(dirFlags, _categoryFilter);
+                if (childIds.Length == 0)
                     continue;
 
-                foreach (int cid in ids2)
+                foreach (int cid in childIds)
                 {
                     Shape shp = visPage.GetShapeByIdSafe(cid);
                     if (_rejectShapeFilter.Invoke(shp, sh.ID))
                         continue;
                     if (!ids.Contains(cid))
                     {
-                        var x = nd.AddChild(cid);
-                        x.RelativeLevel = nd.RelativeLevel + 1;
-                        q.Enqueue(x);
+                        var child = nd.AddChild(cid);
+                        child.RelativeLevel = nd.RelativeLevel + 1;
+                        q.Enqueue(child);
                         ids.Add(cid);
                     }
                 }
