@@ -81,8 +81,8 @@ namespace RalraTor.OrgChart.Visio.View
                 return _connsAddedCt;
             }
 
-            System.Collections.Generic.List<Tuple<int, int>> fromToDatarowIds = new System.Collections.Generic.List<Tuple<int, int>>();
-            System.Collections.Generic.List<OwConnectorShape.RelationshipTypes> relationshipsToDr = new System.Collections.Generic.List<OwConnectorShape.RelationshipTypes>();
+            List<Tuple<int, int>> fromToDatarowIds = new List<Tuple<int, int>>();
+            List<OwConnectorShape.RelationshipTypes> relationshipsToDr = new List<OwConnectorShape.RelationshipTypes>();
 
             // Get dotted reports-to lines
             if ( !_ignoreDlr1 )
@@ -105,8 +105,8 @@ namespace RalraTor.OrgChart.Visio.View
             System.Array fromShapeIds;
             System.Array toShapeIds;
             FromToCollection<int> fromToShapeIds = new FromToCollection<int>();
-            System.Collections.Generic.List<OwConnectorShape.RelationshipTypes> relationships 
-                = new System.Collections.Generic.List<OwConnectorShape.RelationshipTypes>();
+            List<OwConnectorShape.RelationshipTypes> relationships 
+                = new List<OwConnectorShape.RelationshipTypes>();
             OwConnectorShape.RelationshipTypes rel;
             int relCt = 0;
             foreach (Tuple<int, int> fromToDrs in fromToDatarowIds)
@@ -138,8 +138,8 @@ namespace RalraTor.OrgChart.Visio.View
             ConnectorDropper connectorDropper = new ConnectorDropper(_visPg);
             for (int i = 0; i < fromToShapeIds.Count; i++)
             {
-                connectorDropper.AddFromToIdsAndRelationship((int)fromToShapeIds[i].FromInfo,
-                    (int)fromToShapeIds[i].ToInfo, relationships[i]);
+                connectorDropper.AddFromToIdsAndRelationship(fromToShapeIds[i].FromInfo,
+                    fromToShapeIds[i].ToInfo, relationships[i]);
             }
             connectorDropper.ConnectMany();
             // Counts the pairs handed over, not connectors confirmed on the page.

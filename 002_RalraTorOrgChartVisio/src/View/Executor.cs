@@ -36,9 +36,9 @@ namespace RalraTor.OrgChart.Visio.View
 			try
 			{
 				commandProcedure();
-				visApp.EndUndoScope(scopeId, !Executor.ActionCancelled);
+				visApp.EndUndoScope(scopeId, !ActionCancelled);
 	
-				Executor.ActionCancelled = false;
+				ActionCancelled = false;
 				return true;
 			}
 			catch(Exception ex)

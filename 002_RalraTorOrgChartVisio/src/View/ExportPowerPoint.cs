@@ -44,8 +44,8 @@ namespace RalraTor.OrgChart.Visio.View
                 Microsoft.Office.Interop.PowerPoint.Shape pptShape;
                 float pptSlideHt;
                 float pptSlideWd;
-                float pptHt;
-                float pptWd;
+                float htFraction;
+                float wdFraction;
                 foreach (Microsoft.Office.Interop.Visio.Page visPage in pagesToExport)
                 {
                     // Slides are added at index pptPageCt, which counts from 1, so each page lands
@@ -85,9 +85,9 @@ namespace RalraTor.OrgChart.Visio.View
                         // that fills more of the slide, and only that side is capped at 95%. For
                         // example, when height dominates, a 600-point-high picture on a
                         // 540-point-high slide is set to 513 points.
-                        pptHt = pptShape.Height / pptSlideHt;
-                        pptWd = pptShape.Width / pptSlideWd;
-                        if( pptHt > pptWd )
+                        htFraction = pptShape.Height / pptSlideHt;
+                        wdFraction = pptShape.Width / pptSlideWd;
+                        if( htFraction > wdFraction )
                         {
                             if (pptShape.Height > pptSlideHt * 0.95f)
                             {
@@ -104,8 +104,8 @@ namespace RalraTor.OrgChart.Visio.View
 
                         // Centring uses the final size, so a 684-point-wide picture on a
                         // 720-point-wide slide gets a Left of 18.
-                        pptShape.Left = ((float)pptSlideWd - pptShape.Width) * 0.5f; // Left is the distance from upper-left of slide to upper-left of pic.
-                        pptShape.Top = ((float)pptSlideHt - pptShape.Height) * 0.5f; // Top is the distance from the upper-left of the slide to upper-left of pic.
+                        pptShape.Left = (pptSlideWd - pptShape.Width) * 0.5f; // Left is the distance from upper-left of slide to upper-left of pic.
+                        pptShape.Top = (pptSlideHt - pptShape.Height) * 0.5f; // Top is the distance from the upper-left of the slide to upper-left of pic.
                     }
                 }
 

@@ -119,18 +119,18 @@ namespace RalraTor.OrgChart.Visio.View
                         string str = string.Empty;
                         if (ds != null && ds.GetType() != typeof(DBNull))
                             str = (string)ds;
-                        int boo = 0;
+                        int isAssistant = 0;
                         if (hasWildCard)
                         {
                             if (str.ToLower().Contains(val.ToLower()))
-                                boo = 1;
+                                isAssistant = 1;
                         }
                         else
                         {
                             if (str.EqualsCurrentCultureIgnoreCase(val))
-                                boo = 1;
+                                isAssistant = 1;
                         }
-                        _ms.AddResult(ncc[(int) ExtraDataCells.IsAssistantUserCell].Ssrc, boo);
+                        _ms.AddResult(ncc[(int) ExtraDataCells.IsAssistantUserCell].Ssrc, isAssistant);
                     }
                 }
             }

@@ -26,7 +26,7 @@ namespace RalraTor.OrgChart.Visio.View
         public List<PositionShapeTreeNode> PageTree(Page visPage)
         {
             OwPositionShapes tops = new OwPositionShapes();
-            foreach(Microsoft.Office.Interop.Visio.Shape visShp in visPage.Shapes)
+            foreach(Shape visShp in visPage.Shapes)
             {
                 // Find all the top-level Position shapes
                 if (OwPositionShape.IsPositionShape(visShp))
@@ -61,7 +61,7 @@ namespace RalraTor.OrgChart.Visio.View
         /// </summary>
         /// <param name="visShp"></param>
         /// <param name="includeTop"></param>
-        public void SelectTree(Microsoft.Office.Interop.Visio.Shape visShp, bool includeTop)
+        public void SelectTree(Shape visShp, bool includeTop)
         {
             // Shapes that are not positions are ignored silently, so a call on a connector or any
             // other shape does nothing.
@@ -77,7 +77,7 @@ namespace RalraTor.OrgChart.Visio.View
         /// </summary>
         /// <param name="visShp"></param>
         /// <param name="includeTop"></param>
-        public void SelectTreeToLevel(Microsoft.Office.Interop.Visio.Shape visShp, bool includeTop, short levelsToSelect)
+        public void SelectTreeToLevel(Shape visShp, bool includeTop, short levelsToSelect)
         {
             if (!OwPositionShape.IsPositionShape(visShp)) return;
 
@@ -92,7 +92,7 @@ namespace RalraTor.OrgChart.Visio.View
         /// Deletes the position shape tree from its containing Visio Drawing Page
         /// </summary>
         /// <param name="visShp"></param>
-        public void DeleteTree(Microsoft.Office.Interop.Visio.Shape visShp)
+        public void DeleteTree(Shape visShp)
         {
             if (!OwPositionShape.IsPositionShape(visShp)) return;
 

@@ -31,12 +31,12 @@ namespace RalraTor.OrgChart.Visio.View
         public SelectionBlock(OwPositionShapes orphans)
         {
             _visSel = orphans[0].Shape.ContainingPage.CreateEmptySelection();
-            List<int> _orphanIds = new List<int>();
+            List<int> orphanIds = new List<int>();
             foreach(OwPositionShape o in orphans)
             {
-                _orphanIds.Add(o.Shape.ID);
+                orphanIds.Add(o.Shape.ID);
             }
-            _visSel.SelectFromIDs(_orphanIds);
+            _visSel.SelectFromIDs(orphanIds);
 
             _calculateBounds();
         }

@@ -11,7 +11,7 @@ namespace RalraTor.OrgChart.Visio.View
    {
       #region Fields
 
-      Microsoft.Office.Interop.Visio.Window _visWin;
+      Window _visWin;
       /// <summary>
       /// -1 marks that no shape id was given, as the one-argument constructor leaves it.
       /// </summary>
@@ -25,12 +25,12 @@ namespace RalraTor.OrgChart.Visio.View
       /// Constructor for when user wants to start
       /// </summary>
       /// <param name="visWin"></param>
-      public ShapeTreeCollapser(Microsoft.Office.Interop.Visio.Window visWin)
+      public ShapeTreeCollapser(Window visWin)
       {
          _visWin = visWin;
       }
 
-      public ShapeTreeCollapser(Microsoft.Office.Interop.Visio.Window visWin, int shapeId)
+      public ShapeTreeCollapser(Window visWin, int shapeId)
       {
          _shpId = shapeId;
          _visWin = visWin;
