@@ -253,7 +253,7 @@ namespace RalraTor.OrgChart.Visio.View
 				return;
 			}
 
-			short useGeom = (short)ShapeVertices.VisBoundingExtents;
+			short useGeom = (short)BoundingBoxFlags.VisBoundingExtents;
 			double l;
 			double b;
 			double r;
@@ -297,7 +297,7 @@ namespace RalraTor.OrgChart.Visio.View
 
 		private void _setBoundsFromSelection(Selection sel, LayoutBlock blk)
 		{
-			short useGeom = (short)ShapeVertices.VisBoundingExtents;
+			short useGeom = (short)BoundingBoxFlags.VisBoundingExtents;
 			double l;
 			double b;
 			double r;
@@ -329,7 +329,7 @@ namespace RalraTor.OrgChart.Visio.View
 				Selection sel = visPage.CreateEmptySelection();
 				sel.SelectFromIDs(_idAssistants);
 				sel.Select(this._opShp.Shape);
-				short useGeom = (short)ShapeVertices.VisBoundingExtents;
+				short useGeom = (short)BoundingBoxFlags.VisBoundingExtents;
 				double l;
 				double b;
 				double r;
@@ -400,7 +400,7 @@ namespace RalraTor.OrgChart.Visio.View
 
 		private void _calculateBounds()
 		{
-			short useGeom = (short)ShapeVertices.VisBoundingExtents;
+			short useGeom = (short)BoundingBoxFlags.VisBoundingExtents;
 			double l;
 			double b;
 			double r;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Visio;
 using RalraTor.OrgChart.Visio.Extensions;
+using RalraTor.OrgChart.Visio.ShapeSheetWrapper;
 
 namespace RalraTor.OrgChart.Visio.View
 {
@@ -52,7 +53,7 @@ namespace RalraTor.OrgChart.Visio.View
 
         private void _calculateBounds()
         {
-            short ptFlags = 65;
+            short ptFlags = (short)BoundingBoxFlags.VisBoundingExtents;
             double left, bottom, right, top;
             _visSel.BoundingBox(ptFlags, out left, out bottom, out right, out top);
             Width = right - left;

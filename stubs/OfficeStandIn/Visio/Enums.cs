@@ -2,7 +2,7 @@
 // Enumerations the add-in passes to or compares with Visio. The numbers are this stand-in's own
 // choice, except where the add-in's code fixes them (noted below); the three enums the add-in
 // used to embed (VisConnectedShapesFlags, VisSelectMode, VisSelectionTypes) keep the numbers its
-// Microsoft.Office.Interop.Visio.4.cs stated.
+// Microsoft/Office/Interop/Visio/SelectionEnums.cs stated.
 namespace Microsoft.Office.Interop.Visio
 {
     /// <summary>ShapeSheet section numbers (stand-in numbering).</summary>

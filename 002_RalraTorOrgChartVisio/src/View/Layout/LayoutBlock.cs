@@ -393,7 +393,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				this.Top = this.PinY;
 				this.Bottom = this.PinY - this.Height;
 			} else {
-				short flgs = (short)ShapeVertices.VisBoundingExtents;
+				short flgs = (short)BoundingBoxFlags.VisBoundingExtents;
 				double left, bottom, right, top;
 				shp.BoundingBox(flgs, out left, out bottom, out right, out top);
 				this.Width = Math.Abs(right - left);
@@ -431,7 +431,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 		}
 
 		private void _setBoundsFromSelection(Selection sel, LayoutBlock blk) {
-			short flags = (short)ShapeVertices.VisBoundingExtents;
+			short flags = (short)BoundingBoxFlags.VisBoundingExtents;
 			double left, bottom, right, top;
 			sel.BoundingBox(flags, out left, out bottom, out right, out top);
 			blk.BlockWidth = right - left;
@@ -463,7 +463,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 				Selection keyAndAssts = _opShp.Shape.ContainingPage.CreateEmptySelection();
 				keyAndAssts.SelectFromIDs(_idAssistants);
 				keyAndAssts.Select(_opShp.Shape);
-				short flags = (short)ShapeVertices.VisBoundingExtents;
+				short flags = (short)BoundingBoxFlags.VisBoundingExtents;
 				double left, bottom, right, top;
 				keyAndAssts.BoundingBox(flags, out left, out bottom, out right, out top);
 				_dx_KeyAndAsstsBlockFromKeyLeft = (left - Left);

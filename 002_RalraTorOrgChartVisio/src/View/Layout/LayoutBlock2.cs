@@ -69,7 +69,7 @@ namespace RalraTor.OrgChart.Visio.View.Layout {
 
 
     private void _calculateBounds() {
-      short boundingBoxOption = (short)ShapeVertices.VisBoundingExtents;
+      short boundingBoxOption = (short)BoundingBoxFlags.VisBoundingExtents;
 
       double left = 0;
       double bottom = 0;

@@ -49,7 +49,7 @@ namespace RalraTor.OrgChart.Visio.View.Refresh
         {
             DateTime dt = DateTime.Now;
             RefreshReport rptr = new RefreshReport(_visDoc);
-            // The hh format gives a 12 hour clock with no AM or PM marker.
+            // The HH format gives a 24 hour clock.
             string results = "Refresh Report on " + dt.ToString("yyyy.MM.dd") + " at " + dt.ToString("HH:mm:ss") + "\n";
             foreach (RefreshPage rp in _refpgs)
             {
