@@ -32,7 +32,7 @@ namespace RalraTor.OrgChart.Visio.Format
         public double FillBkgnd { get; set; }
         public double FillPattern { get; set; }
         public double Margin { get; set; }
-        private string _subshapeList = string.Empty;
+        private List<string> _subshapeList = new List<string>();
 
         public PositionShape(Shape visShp)
         {
@@ -53,7 +53,7 @@ namespace RalraTor.OrgChart.Visio.Format
             {
                 // Only fields whose key appears in the subshape name list get a wrapper; the
                 // others stay in MappedFields without formatting.
-                if (_subshapeList.Split(',').Contains(fmi.MappingKey))
+                if (_subshapeList.Contains(fmi.MappingKey))
                 {
                     Shape visSubshp = _visShp.Shapes[fmi.MappingKey];
                     PositionSubshape positionSubshape = new PositionSubshape(visSubshp,fmi);
@@ -65,7 +65,7 @@ namespace RalraTor.OrgChart.Visio.Format
             }
 
             // Get Formatting for group
-            if (_subshapeList.Split(',').Contains(BackgroundSubshapeName))
+            if (_subshapeList.Contains(BackgroundSubshapeName))
             {
                 var bkgShp = _visShp.Shapes[BackgroundSubshapeName];
                 short idBkg = (short)bkgShp.ID;
@@ -114,7 +114,7 @@ namespace RalraTor.OrgChart.Visio.Format
                 }
             }
 
-            if (_subshapeList.Split(',').Contains(BackgroundSubshapeName))
+            if (_subshapeList.Contains(BackgroundSubshapeName))
             {
                 int length = arrResults.Length;
                 // The group values are the last four results, in the order they were added; in the
@@ -147,7 +147,7 @@ namespace RalraTor.OrgChart.Visio.Format
             newFieldInfo.RowName = rowname;
             newFieldInfo.IsHidden = false;
 
-            if (_subshapeList.Split(',').Contains(newFieldInfo.MappingKey))
+            if (_subshapeList.Contains(newFieldInfo.MappingKey))
             {
                 Shape visSubshp = _visShp.Shapes[newFieldInfo.MappingKey];
                 PositionSubshape positionSubshape = new PositionSubshape(visSubshp,newFieldInfo);
@@ -235,8 +235,8 @@ namespace RalraTor.OrgChart.Visio.Format
                 subShapeList.Add(subShp.Name);
             }
 
-            // Names are joined with commas and later matched whole, one name at a time.
-            _subshapeList = string.Join(",", subShapeList);
+            // The names are kept as a list, so a lookup matches a whole name.
+            _subshapeList = subShapeList;
             FieldCt = subShapeList.Count;
         }
     }
