@@ -25,7 +25,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
             Cell c = visShp.CellsSRC[SecProp, rowIndex, CellPropLabel];
             // The label is wrapped in quotes so that the formula evaluates to that text;
             // FormulaForceU writes it even where the cell is guarded.
-            c.FormulaForceU = "\"" + label.Replace("\"", "\"\"") + "\""; // a quote in the text is doubled
+            c.FormulaForceU = label.ToFormulaText();
 
         }
 
@@ -39,7 +39,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                 return;
 
             Cell c = visShp.CellsSRC[SecProp, rowIndex, CellPropLabel];
-            c.FormulaForceU = "\"" + label.Replace("\"", "\"\"") + "\""; // a quote in the text is doubled
+            c.FormulaForceU = label.ToFormulaText();
             // The new name is set through the label cell's RowName, which renames the whole row
             // that the cell belongs to.
             c.RowName = rowName;
@@ -55,7 +55,7 @@ namespace RalraTor.OrgChart.Visio.Extensions
                 return;
 
             Cell c = visShp.CellsSRC[SecProp, rowIndex, CellPropLabel];
-            c.FormulaForceU = "\"" + label.Replace("\"", "\"\"") + "\""; // a quote in the text is doubled
+            c.FormulaForceU = label.ToFormulaText();
 
         }
 

@@ -1,6 +1,6 @@
 /*
  * String and number helpers. The comparisons accept null on either side (null equals only null);
- * ToStringInvariant writes numbers for ShapeSheet formulas.
+ * ToStringInvariant writes numbers and ToFormulaText texts for ShapeSheet formulas.
  */
 using System;
 using System.Globalization;
@@ -12,6 +12,12 @@ namespace RalraTor.OrgChart.Visio.Extensions
         public static string ToStringInvariant(this double value)
         {
             return value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        // A text as a formula: in quotes, each quote inside it doubled.
+        public static string ToFormulaText(this string s)
+        {
+            return "\"" + s.Replace("\"", "\"\"") + "\"";
         }
 
         public static bool EqualsCurrentCultureIgnoreCase(this string s, string other)

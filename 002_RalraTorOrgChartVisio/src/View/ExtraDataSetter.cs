@@ -92,7 +92,7 @@ namespace RalraTor.OrgChart.Visio.View
                     else
                     {
                         if (ncc[(int)ExtraDataCells.ReportsToName] != null)
-                            _ms.AddFormula(ncc[(int)ExtraDataCells.ReportsToName].Ssrc, "\"" + onode.ParentNode.Name.Replace("\"", "\"\"") + "\""); // a quote in a formula's text is doubled
+                            _ms.AddFormula(ncc[(int)ExtraDataCells.ReportsToName].Ssrc, onode.ParentNode.Name.ToFormulaText());
                     }
                     // update photo only if photo field is mapped
                     OwPositionShape opsv = null;
